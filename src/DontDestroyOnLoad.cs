@@ -1,0 +1,12 @@
+/*
+ * Keeps this GameObject alive across scene loads.
+ */
+using UnityEngine;
+
+public class DontDestroyOnLoad : MonoBehaviour {
+
+	void Awake ()
+	{
+		DontDestroyOnLoad( gameObject );
+	}
+}

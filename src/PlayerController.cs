@@ -1,0 +1,54 @@
+using UnityEngine;
+
+// Requires character component
+// Controlled by input
+
+public class PlayerController : CharacterController
+{
+	public bool onscreen_Left;
+	public bool onscreen_Right;
+	public bool onscreen_Jump;
+	public bool onscreen_Attack;
+	
+	public override bool isLeftPressed
+	{
+		get
+		{
+			if (isLocked)
+				return false;
+
+			return Keys.left;
+		}
+	}
+	public override bool isRightPressed
+	{
+		get
+		{
+			if (isLocked)
+				return false;
+
+			return Keys.right;
+		}
+		
+	}
+	public override bool isJumpPressed
+	{
+		get
+		{
+			if (isLocked)
+				return false;
+			
+			return Keys.jump;
+		}
+	}
+	public override bool isAttackPressed
+	{
+		get
+		{
+			if (isLocked)
+				return false;
+			
+			return Keys.attack;
+		}
+	}
+}

@@ -1,0 +1,8 @@
+// Stand-in for UnityEngine.CursorMode (engine enum).
+namespace UnityEngine
+{
+	public enum CursorMode
+	{
+		Auto
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for UnityEngine.Gizmos (editor scene-view drawing; nothing is drawn).
+namespace UnityEngine
+{
+	public static class Gizmos
+	{
+		public static Color color = Color.white;
+
+		public static void DrawLine(Vector3 from, Vector3 to)
+		{
+		}
+
+		public static void DrawSphere(Vector3 center, float radius)
+		{
+		}
+	}
+}

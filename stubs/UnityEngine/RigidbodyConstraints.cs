@@ -1,0 +1,17 @@
+// Stand-in for UnityEngine.RigidbodyConstraints (engine flags).
+namespace UnityEngine
+{
+	[System.Flags]
+	public enum RigidbodyConstraints
+	{
+		None = 0,
+		FreezePositionX = 2,
+		FreezePositionY = 4,
+		FreezePositionZ = 8,
+		FreezeRotationX = 16,
+		FreezeRotationY = 32,
+		FreezeRotationZ = 64,
+		FreezePosition = FreezePositionX | FreezePositionY | FreezePositionZ,
+		FreezeRotation = FreezeRotationX | FreezeRotationY | FreezeRotationZ
+	}
+}

@@ -1,0 +1,9 @@
+// Stand-in for UnityEngine.RigidbodyInterpolation (engine enum).
+namespace UnityEngine
+{
+	public enum RigidbodyInterpolation
+	{
+		None,
+		Interpolate
+	}
+}

@@ -1,0 +1,8 @@
+// Stand-in for UnityEngine.SoftJointLimit (engine value type).
+namespace UnityEngine
+{
+	public struct SoftJointLimit
+	{
+		public float limit;
+	}
+}

@@ -1,0 +1,8 @@
+// Stand-in for UnityEngine.TextureFormat (engine enum).
+namespace UnityEngine
+{
+	public enum TextureFormat
+	{
+		ARGB32 = 5
+	}
+}

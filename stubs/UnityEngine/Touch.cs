@@ -1,0 +1,9 @@
+// Stand-in for UnityEngine.Touch (one finger on the screen, as Input hands it out).
+namespace UnityEngine
+{
+	public struct Touch
+	{
+		public Vector2 position { get; internal set; }
+		public TouchPhase phase { get; internal set; }
+	}
+}

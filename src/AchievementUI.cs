@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using ChopShop;
 using DeepThought;
 
 public class AchievementUI : Neuron

@@ -1,6 +1,7 @@
 /// <summary>
-/// Identifies element, enemy, boss and character kinds, with classic variants last. Values are
-/// implicit from NONE at 0, so inserting a member renumbers all later ones.
+/// Identifies element, enemy, boss and character kinds, with classic variants and then the two
+/// starting turtles last. Values are implicit from NONE at 0, so inserting a member renumbers all
+/// later ones.
 /// </summary>
 public enum EElement
 {
@@ -36,5 +37,7 @@ public enum EElement
     SPLINTER_CLASSIC,
     FOOT_SOLDIER_CLASSIC,
     DARK_NINJA_CLASSIC,
-    KRAANG_DROID_CLASSIC
+    KRAANG_DROID_CLASSIC,
+    TURTLE,
+    TURTLE_CLASSIC
 }

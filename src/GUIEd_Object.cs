@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using static GUIObject;
 
 [ExecuteInEditMode]
 public class GUIEd_Object : MonoBehaviour
@@ -450,7 +451,7 @@ public class GUIEd_Object : MonoBehaviour
 		}
 		
 		// initialise
-		_object.message(Extensions.CreateMessage("initialise", "down"));
+		_object.message(DeepThought.Extensions.CreateMessage("initialise", "down"));
 		
 		_object.monoObject = this;
 		_object.gameObject = gameObject;

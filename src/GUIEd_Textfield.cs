@@ -1,4 +1,5 @@
 using UnityEngine;
+using static GUIObject;
 
 [System.Serializable]
 public class TextFieldState

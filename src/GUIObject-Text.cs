@@ -1,8 +1,7 @@
 using UnityEngine;
 using System;
-using Data;
 
-public partial class GUIObject
+public sealed partial class GUIObject
 {
 	public class GUIObjectTextData
 	{

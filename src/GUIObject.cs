@@ -5,7 +5,7 @@ using DeepThought;
 /// <summary>
 /// A UI object combines a number of components to form a simple UI item.
 /// </summary>
-public sealed class GUIObject : NeuronEx, IGUIObject
+public sealed partial class GUIObject : NeuronEx, IGUIObject
 {
     #region members
 
@@ -274,7 +274,7 @@ public sealed class GUIObject : NeuronEx, IGUIObject
     /// </summary>
     public string texturePackImage
     {
-        get { return _monoObject.texturePack.GetNames()[_monoObject.texturePackIndex]; }
+        get { return _monoObject.texturePack.GetNames()[(int)_monoObject.texturePackIndex]; }
         set
         {
             int id = 0;
@@ -820,7 +820,7 @@ public sealed class GUIObject : NeuronEx, IGUIObject
         return rect;
     }
 
-    internal Color FindVertexColourForPosition(Vector2 vertPos, float? height)
+    internal Color FindVertexColourForPosition(Vector2 vertPos, float? height = null)
     {
         Color output = Color.white;
         Color[] coloursPointsXY = new Color[4] { vertexColours.topLeft, vertexColours.topRight, vertexColours.bottomLeft, vertexColours.bottomRight };

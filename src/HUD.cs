@@ -236,7 +236,7 @@ public class HUD : MonoBehaviour
 			}
 		}
 
-		if (LevelController.Instance.state < LevelController.State.LEVEL_PLAYING)
+		if (LevelController.Instance.state < LevelController.EState.GAME)
 		{
 			timer._object.guiText = " ";
 		}
@@ -431,7 +431,7 @@ public class HUD : MonoBehaviour
 		
 	public void PauseClicked()
 	{
-		if (LevelController.Instance.state < LevelController.State.WON_LEVEL)
+		if (LevelController.Instance.state < LevelController.EState.ENDED)
 		{
 			Facades<AudioFacade>.Instance.PlaySound("gui_select", 1);
 			Facades<FlowFacade>.Instance.FollowLink("Pause");

@@ -420,7 +420,7 @@ public class LevelController : MonoBehaviour {
 	}
 	
 	public void characterDied (Character character, Character.DeathType deathType) {
-		if (deathType == Character.DeathType.DEAD) {
+		if (deathType == Character.DeathType.HIT) {
 			
 			if (character.isAI) {
 				this._numEnemiesKilled += character.killPoints;
@@ -676,7 +676,7 @@ public class LevelController : MonoBehaviour {
 		if (Facades<TrackingFacade>.Instance != null) Facades<TrackingFacade>.Instance.LogCustomMetric("sensei");
 		_scrollProgress = 0;
 		ClearElements();
-		player.TransformToType(LevelLoader.Instance._level == ELevel.CLASSIC ? EElement.SENSEI_CLASSIC : EElement.SENSEI);
+		player.TransformToType(LevelLoader.Instance._level == ELevel.CLASSIC ? EElement.SPLINTER_CLASSIC : EElement.SENSEI);
 	}
 	
 	private void BecomeGold()
@@ -748,7 +748,7 @@ public class LevelController : MonoBehaviour {
 
 	void OnBossDied (Character character, Character.DeathType deathType) {
 		if (Facades<TrackingFacade>.Instance != null) Facades<TrackingFacade>.Instance.LogCustomMetric("shredderKilled");
-		if (deathType == Character.DeathType.DEAD) AddBonusTime(BONUS_TIME_PER_BOSS);
+		if (deathType == Character.DeathType.HIT) AddBonusTime(BONUS_TIME_PER_BOSS);
 	}
 	
 	private void AddBonusTime (float time) {

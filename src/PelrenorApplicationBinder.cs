@@ -8,7 +8,7 @@ public class PelrenorApplicationBinder : DeepThoughtApplicationBinder
 	public FontPack[] fonts;
 	
 	
-	protected virtual void BindApplicationNeurons()
+	protected override void BindApplicationNeurons()
 	{
 		NeuronFactoryStore.applicationFactory = new DeepThought.NeuronFactoryStore.ApplicationFactory( ApplicationFactory );
 				

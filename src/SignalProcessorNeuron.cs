@@ -1,9 +1,6 @@
 using UnityEngine;
 
 using DeepThought;
-using DeepThought.Encryption;
-using DeepThought.Compression;
-using DeepThought.Serialisation;
 
 public class SignalProcessorNeuron : NeuronEx
 {

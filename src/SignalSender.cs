@@ -3,8 +3,6 @@
  * the sending behaviour; with onlyOnce set, every call after the first returns at once.
  */
 using System;
-using Holoville.HOTween;
-using Holoville.HOTween.Plugins;
 using UnityEngine;
 
 /**

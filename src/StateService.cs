@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using DeepThought;
-using Compression;
 
 public class StateService
 {

@@ -1,0 +1,4 @@
+public static class ApplicationSettings
+{
+	public static bool DO_DEBUG;
+}

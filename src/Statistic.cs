@@ -1,0 +1,19 @@
+using DeepThought;
+
+/// <summary>
+/// One statistic of one player in one category; valueNueron is the node that holds its value.
+/// </summary>
+public class Statistic
+{
+	public Neuron definition;
+	public string playerName;
+	public string category;
+	public Neuron valueNueron;
+
+	public Statistic(Neuron definition, string playerName, string category)
+	{
+		this.definition = definition;
+		this.playerName = playerName;
+		this.category = category;
+	}
+}

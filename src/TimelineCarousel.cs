@@ -1,0 +1,8 @@
+using DeepThought;
+
+public class TimelineCarousel : Neuron
+{
+	public TimelineCarousel(Neuron parent, CreationParameters parameters) : base(parent, parameters)
+	{
+	}
+}

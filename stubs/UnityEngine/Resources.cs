@@ -243,11 +243,16 @@ namespace UnityEngine
 		}
 
 		// "@Child/Sub" is a GameObject of this prefab ("@" its root), "@Child/Sub:Type" a component of it, "res:Path" another resource.
+		// "res:Path" for a component type is that component on the prefab at Path.
 		static Object Reference(string s, Type type, GameObject root)
 		{
 			if (s.Length == 0)
 			{
 				return null;
+			}
+			if (s.StartsWith("res:") && typeof(Component).IsAssignableFrom(type))
+			{
+				return ((GameObject)Load(s.Substring(4), typeof(GameObject))).GetComponent(type);
 			}
 			if (s.StartsWith("res:"))
 			{

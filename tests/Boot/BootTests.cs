@@ -16,6 +16,7 @@ namespace Tests.Boot
 		readonly string defaultPrefs = PlayerPrefs.filePath;
 		readonly StringWriter log = new StringWriter();
 		readonly TextWriter stdout = Console.Out;
+		readonly string titleSaveKey = SaveDataFacade.TITLE_SAVE_KEY;
 
 		public BootTests()
 		{
@@ -32,6 +33,9 @@ namespace Tests.Boot
 
 		public void Dispose()
 		{
+			DeepThoughtBehaviour.DO_PAUSE_ASSET_LOADING = false;
+			LEGOIDFacade.EMULATE_SERVER_LOCALLY = false;
+			SaveDataFacade.TITLE_SAVE_KEY = titleSaveKey;
 			Console.SetOut(stdout);
 			File.Delete(PlayerPrefs.filePath);
 			PlayerPrefs.filePath = defaultPrefs;
@@ -95,6 +99,17 @@ namespace Tests.Boot
 			Input.SetKey(KeyCode.Return, true);
 			Host.Frame();
 			Assert.Equal("LevelSelect", Facades<FlowFacade>.Instance.CurrentLocation);
+		}
+
+		[Fact]
+		public void BootHoldsUntilLocalisationIsIn()
+		{
+			string root = Prefab().rootXml.text;
+			typeof(TextAsset).GetProperty("text").SetValue(Prefab().rootXml, root.Remove(root.IndexOf("<xml "), root.IndexOf("</xml>") + 6 - root.IndexOf("<xml ")));
+			Assert.NotNull(Boot().RootNeuron);
+			Assert.True(DeepThoughtBehaviour.HAS_PAUSED);
+			Assert.False(DeepThoughtBehaviour.IsLoadFinished);
+			Assert.Null(Object.FindObjectOfType<GUIEd_Screen>());
 		}
 
 		[Fact]

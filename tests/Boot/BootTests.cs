@@ -116,16 +116,15 @@ namespace Tests.Boot
 		public void ASecondBootObjectIsDestroyed()
 		{
 			DeepThoughtBehaviour boot = Boot();
+			Application.LoadLevel("Blank");
+			Host.Frame();
 			GameObject copy = (GameObject)Object.Instantiate(Prefab().gameObject);
-			GameObject later = new GameObject("later scene");
-			later.SetActive(false);
-			later.AddComponent<DeepThoughtRef>().deepThought = Prefab().gameObject;
-			later.SetActive(true);
-			Host.Frames(3);
+			Host.Frame();
 
 			Assert.True(copy == null);
-			Assert.Single(Object.FindSceneObjectsOfType(typeof(DeepThoughtBehaviour)));
 			Assert.True(boot != null);
+			Assert.Single(Object.FindSceneObjectsOfType(typeof(DeepThoughtBehaviour)));
+			Assert.True(Facades<GUILayoutFacade>.Instance.GetDock("Intro").active);
 		}
 
 		[Fact]

@@ -149,7 +149,6 @@ namespace Tests.Boot
 			Assert.Contains("TRACKING: END SESSION", log.ToString());
 
 			Host.Reset();
-			SetStatic(typeof(LoadingBarGUITexture), "shownAlready", false);
 			Boot();
 			Assert.Equal(7f, Facades<PlayerDataFacade>.Instance.getNumber("playerStats/worlds/world1/cumulativeKills"));
 

@@ -161,6 +161,7 @@ public class GUIFont : DeepThought.Neuron
 			DeepThought.Neuron.cheapMode = true;
 			_pRootFontNeuron = DeepThought.Neuron.generate(fontText.text, null);
 			DeepThought.Neuron.cheapMode = false;
+			InitialiseKerning();
 
 			if (_nextLinkFacadePort > -1)
 			{
@@ -290,10 +291,10 @@ public class GUIFont : DeepThought.Neuron
 
                 // scale the uv co-ordinates down from our pixel height
                 float oneOverScaleH = 1.0f / _pFontScaleH;
-                uvCoOrds.x *= oneOverScaleH;
+                uvCoOrds.x /= _pFontScaleW;
                 uvCoOrds.y *= oneOverScaleH;
                 uvCoOrds.y = 1.0f - uvCoOrds.y;
-                uvCoOrds.width *= oneOverScaleH; 
+                uvCoOrds.width /= _pFontScaleW; 
                 uvCoOrds.height *= oneOverScaleH; 
 
                 // do kerning pairs

@@ -417,6 +417,7 @@ public sealed partial class GUIObject
 
 			if (_spriteData.Count == 0)
 			{
+				guiGameObjectMeshFilter.mesh = new Mesh();
 				return false;
 			}
 

@@ -1,0 +1,39 @@
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Gui
+{
+	public class TextTests
+	{
+		public TextTests()
+		{
+			GuiWorld.Boot();
+		}
+
+		static Mesh TextMesh(GUIEd_Object o)
+		{
+			return o.transform.Find("text").GetComponent<MeshFilter>().mesh;
+		}
+
+		[Fact]
+		public void LocalisedStringBecomesKernedGlyphQuads()
+		{
+			GUIEd_Object title = GuiWorld.Element("title", 10, 10, 200, 40, "title");
+			GUIEd_Screen screen = new GameObject("Menu").AddComponent<GUIEd_Screen>();
+			screen.localisationRoot = "menu";
+			title.transform.parent = screen.transform;
+			screen.Initialise();
+
+			Vector3[] v = TextMesh(title).vertices;
+			Vector2[] uv = TextMesh(title).uv;
+			Assert.Equal(8, v.Length);
+			Assert.Equal(64f / 256f, uv[0].x, 4);
+			Assert.Equal(8f / 256f, uv[1].x - uv[0].x, 4);
+			Assert.Equal(1f - 32f / 128f, uv[0].y, 4);
+			Assert.Equal(8f, v[4].x - v[0].x, 3);
+
+			title._object.guiText = "";
+			Assert.Empty(TextMesh(title).vertices);
+		}
+	}
+}

@@ -39,5 +39,57 @@ namespace Tests.Gui
 			Assert.True(GuiWorld.TextRenderer(title).enabled);
 			Assert.Equal(new[] { "on", "loc:," }, listener.calls);
 		}
+
+		[Fact]
+		public void FlowFollowsLinksGoesBackAndRefusesUnknownLinks()
+		{
+			GUIEd_Screen menu = GuiWorld.Screen("Menu");
+			GUIEd_Screen options = GuiWorld.Screen("Options");
+			FlowFacade flow = Facades<FlowFacade>.Instance;
+			new GameObject("flow").AddComponent<FlowLoader>().SetStartLocation();
+
+			flow.FollowLink("Options");
+			Assert.Equal("Options", flow.CurrentLocation);
+			Assert.Equal("Menu", flow.PreviousLocation);
+			Assert.False(menu._object.active);
+			Assert.True(options._object.active && options._object.interactive);
+
+			flow.FollowLink("Nowhere");
+			Assert.Equal("Options", flow.CurrentLocation);
+
+			flow.message(Extensions.CreateMessage("goBack"));
+			Assert.Equal("Menu", flow.CurrentLocation);
+			Assert.True(menu._object.active);
+			Assert.False(options._object.active);
+		}
+
+		[Fact]
+		public void OverlayKeepsScreenModalLocksItSoloClearsAll()
+		{
+			GUIEd_Object item = GuiWorld.Element("item", 0, 0, 50, 50, "A");
+			GUIEd_Screen menu = GuiWorld.Screen("Menu", item);
+			GUIEd_Screen options = GuiWorld.Screen("Options");
+			GUIEd_Screen pause = new GameObject("Pause").AddComponent<GUIEd_Screen>();
+			pause.overlay = true;
+			pause.modal = true;
+			pause.Initialise();
+			ScreenListener listener = menu.gameObject.AddComponent<ScreenListener>();
+			FlowFacade flow = Facades<FlowFacade>.Instance;
+			new GameObject("flow").AddComponent<FlowLoader>().SetStartLocation();
+			listener.calls.Clear();
+
+			flow.FollowLink("Pause");
+			Assert.True(menu._object.active);
+			Assert.False(menu._object.interactive);
+			Assert.True(GuiWorld.TextRenderer(item).enabled);
+			Assert.Empty(listener.calls);
+
+			flow.GoBack("");
+			options.solo = true;
+			flow.FollowLink("Options");
+			Assert.False(menu._object.active || pause._object.active);
+			Assert.False(GuiWorld.TextRenderer(item).enabled);
+			Assert.Equal(new[] { "off" }, listener.calls.FindAll(c => c == "off"));
+		}
 	}
 }

@@ -80,6 +80,11 @@ public class Button : MonoBehaviour
 		gameObject.tag = "Button";
 	}
 	
+	void Start()
+	{
+		Init();
+	}
+	
 	public virtual void Init()
 	{
 		edObj = this.transform.GetComponent<GUIEd_Object>();

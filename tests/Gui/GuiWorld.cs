@@ -30,6 +30,7 @@ namespace Tests.Gui
 			Host.ResourcesRoot = Path.Combine(dir, "tests", "Gui", "Data");
 			DeepThoughtApplicationBinder.StaticInitialise();
 			NeuronFactoryStore.add<FlowFacade>("FlowFacade");
+			NeuronFactoryStore.add<AudioFacade>("AudioFacade");
 			Font = new GameObject("TestFont").AddComponent<FontPack>();
 			Texture2D page = new Texture2D(256, 128);
 			page.name = "testfont_0";

@@ -1,0 +1,43 @@
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Gui
+{
+	public class ImageTests
+	{
+		public ImageTests()
+		{
+			GuiWorld.Boot();
+		}
+
+		[Fact]
+		public void ImageQuadSitsAtItsRectWithColoursAndSharedMaterial()
+		{
+			Texture2D tex = new Texture2D(64, 32);
+			tex.name = "panel";
+			GUIEd_Object a = GuiWorld.Element("a", 10, 20, 100, 50);
+			a.image = tex;
+			a.zdepth = 5;
+			a.imagerot = 90;
+			a.imagescalex = 2;
+			a.topLeft = Color.red;
+			GUIEd_Object b = GuiWorld.Element("b", 0, 0, 30, 30);
+			b.image = tex;
+			GuiWorld.Screen("Menu", a, b);
+
+			Transform anchor = a.transform.Find("image anchor");
+			Transform image = anchor.Find("image");
+			Mesh mesh = image.GetComponent<MeshFilter>().mesh;
+			Assert.Equal(new Vector3(10 - 480, 300 - 20, 95), image.position);
+			Assert.Equal(100f, mesh.vertices[3].x, 3);
+			Assert.Equal(-50f, mesh.vertices[3].y, 3);
+			Assert.Equal(new[] { Color.red, Color.white, Color.white, Color.white }, mesh.colors);
+			Assert.Equal(new Rect(10, 20, 100, 50), a._object.screenBounds);
+			Assert.Same(image.GetComponent<MeshRenderer>().sharedMaterial, b.transform.Find("image anchor/image").GetComponent<MeshRenderer>().sharedMaterial);
+			Assert.Same(tex, image.GetComponent<MeshRenderer>().sharedMaterial.mainTexture);
+			Assert.Equal(2f, anchor.localScale.x);
+			Assert.Equal(90f, anchor.localRotation.eulerAngles.z, 3);
+			Assert.Equal(10f, Facades<GUIRenderFacade>.Instance.GetCamera("gui00").depth);
+		}
+	}
+}

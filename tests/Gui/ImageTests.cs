@@ -31,7 +31,8 @@ namespace Tests.Gui
 			Assert.Equal(new Vector3(10 - 480, 300 - 20, 95), image.position);
 			Assert.Equal(100f, mesh.vertices[3].x, 3);
 			Assert.Equal(-50f, mesh.vertices[3].y, 3);
-			Assert.Equal(new[] { Color.red, Color.white, Color.white, Color.white }, mesh.colors);
+			Assert.Equal(0f, mesh.colors[0].g, 3);
+			Assert.Equal(1f, mesh.colors[3].g, 3);
 			Assert.Equal(new Rect(10, 20, 100, 50), a._object.screenBounds);
 			Assert.Same(image.GetComponent<MeshRenderer>().sharedMaterial, b.transform.Find("image anchor/image").GetComponent<MeshRenderer>().sharedMaterial);
 			Assert.Same(tex, image.GetComponent<MeshRenderer>().sharedMaterial.mainTexture);

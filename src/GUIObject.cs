@@ -574,9 +574,6 @@ public sealed partial class GUIObject : NeuronEx, IGUIObject
     /// </summary>
     private void CheckForTextAndImage()
     {
-        if (_initialised)
-            return;
-
         if (_textData == null&& (monoObject.textid != null && monoObject.textid != string.Empty))
         {
             _textData = new GUIObjectTextData(this);
@@ -587,6 +584,8 @@ public sealed partial class GUIObject : NeuronEx, IGUIObject
             }
         }
         CheckForImageData();
+        if (_initialised)
+            return;
             
         interactive = interactive;
 

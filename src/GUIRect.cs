@@ -32,25 +32,25 @@ public class GUIRect
 	public float xoffset
 	{
 		get { return _o.xoffset; }
-		set { _o.xoffset = value; }
+		set { _o.xoffset = value; _o.PollBounds(); }
 	}
 	
 	public float yoffset
 	{
 		get { return _o.yoffset; }
-		set { _o.yoffset = value; }
+		set { _o.yoffset = value; _o.PollBounds(); }
 	}
 	
 	public float width
 	{
 		get { return _o.width; }
-		set { _o.width = value; }
+		set { _o.width = value; _o.PollBounds(); }
 	}
 	
 	public float height
 	{
 		get { return _o.height; }
-		set { _o.height = value; }
+		set { _o.height = value; _o.PollBounds(); }
 	}
 	
 	public static Rect FullScreenBounds()

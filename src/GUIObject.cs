@@ -929,6 +929,7 @@ public sealed partial class GUIObject : NeuronEx, IGUIObject
 				}
 			}
 		}
+		base.onChange(changePath);
 		return true;
 	}
 

@@ -455,7 +455,7 @@ public class GUIScrollArea : Neuron, IGUIClippingArea
 		// check the position of the scroll
 		_positionNeuron	= getChild("position", true);
 		_positionNeuron.VerifyProperty("x", 0f);
-		_positionNeuron.VerifyProperty("Y", 0f);
+		_positionNeuron.VerifyProperty("y", 0f);
 
 		_refreshPosition = true;
 		
@@ -470,8 +470,8 @@ public class GUIScrollArea : Neuron, IGUIClippingArea
 		_camera.transform.position = new Vector3( _globalXOffset, 0f, -1f);
 		
 		// necessary because of the scrollcontents/scrollbox nonsense
-		float contentOffset = (float) _contents.getChild("bounds").getNumber("xoffset") + _globalXOffset;
-		_contents.getChild("bounds").setValue("xoffset", contentOffset);
+		float contentOffset = _contents.bounds.xoffset + _globalXOffset;
+		_contents.bounds.xoffset = contentOffset;
 	}
 	
 	#endregion

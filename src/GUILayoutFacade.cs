@@ -105,6 +105,7 @@ using DeepThought;
 			NeuronFactoryStore.add<GUIInputButton>("button");
 			NeuronFactoryStore.add<GUIScrollArea>("scrollarea");
 			NeuronFactoryStore.add<GUIDragger>("dragger");
+			NeuronFactoryStore.add<KeyboardShortcuts>("KeyboardShortcuts");
 			GUIObject.StaticInitialise();
 		}
 		

@@ -4,12 +4,13 @@ using UnityEngine;
 
 namespace Tests.Gui
 {
-	// Stands in for DeepThoughtBehaviour's frame callbacks (its domain check keeps the real one from running here).
+	// Stands in for DeepThoughtBehaviour's frame callbacks (its domain check keeps the real one from running here);
+	// OnGUI sends the "guiEvent" that KeyboardShortcuts listen for (DeepThoughtRoot.GUIEvent is empty so far).
 	public class Ticker : MonoBehaviour
 	{
 		void Update() { Facades<DeepThoughtRoot>.Instance.Update(); }
 		void LateUpdate() { Facades<DeepThoughtRoot>.Instance.LateUpdate(); }
-		void OnGUI() { Facades<DeepThoughtRoot>.Instance.GUIEvent(); }
+		void OnGUI() { Facades<DeepThoughtRoot>.Instance.message(Extensions.CreateMessage("guiEvent", "down")); }
 	}
 
 	// Boots the GUI part of the root tree as the game's root XML and boot do, and builds screens as CreatePrefab does.

@@ -90,9 +90,8 @@ public class LoadingBarGUITexture : MonoBehaviour
 		
 		// The bar sits at 90% of the screen height, with x measured from the horizontal centre.
 		barRect = new Rect(_initialX + Screen.width/2f, Screen.height*0.9f, origW, origH);
-		// The cover is shifted by progress times the unscaled width; at a progress of 0.5 it moves
-		// 127.46 pixels to the right.
-		barCoverRect = new Rect(_initialX + _lastProgress * bRect.width + Screen.width/2f, Screen.height*0.9f, origW, origH);
+		// The cover is shifted by progress times the bar's drawn width, so at 1 it clears the bar.
+		barCoverRect = new Rect(_initialX + _lastProgress * origW + Screen.width/2f, Screen.height*0.9f, origW, origH);
 	}
 	
 	void setUpSplashRect()

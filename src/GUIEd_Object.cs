@@ -522,7 +522,7 @@ public class GUIEd_Object : MonoBehaviour
 	{
 		UpdateAnimation("guiAnimation", ref _guiAnimation, ref guiAnimation);
 		
-		StartAnimation(animName, StartAnimationType.Play, -1f, 1f);
+		StartAnimation(animName, StartAnimationType.Play, -1f, speed);
 	}
 	
 	public void OnStopAnimation()

@@ -36,7 +36,7 @@ public class GUILoader : XMLLoader
 		
 		if(_root == null){
 			Debug.LogWarning("Could not add loaded GUI. Root node must be a ui object");
-			Clear();
+			child.kill();
 			return;
 		}
 		

@@ -452,6 +452,22 @@ public sealed partial class GUIObject : NeuronEx, IGUIObject
     {
         _monoObject = parameters.param as GUIEd_Object;
         _uiGroup = getParent() as IGUIObject;
+        if (_monoObject == null)
+        {
+            // Loaded from XML (GUILoader): the editor object is made here from the "bounds" child.
+            _gameObject = new GameObject(getName());
+            if (_uiGroup.gameObject != null)
+                _gameObject.transform.parent = _uiGroup.gameObject.transform;
+            foreach (Neuron child in this)
+                if (child is GUIObject)
+                    (child as GUIObject).gameObject.transform.parent = _gameObject.transform;
+            _monoObject = _gameObject.AddComponent<GUIEd_Object>();
+            _monoObject.xoffset = getNumber("bounds/xoffset");
+            _monoObject.yoffset = getNumber("bounds/yoffset");
+            _monoObject.width = getNumber("bounds/width");
+            _monoObject.height = getNumber("bounds/height");
+            _monoObject._object = this;
+        }
 
         _bounds = new GUIRect(_monoObject);
         _anchor = new GUIAnchor(_monoObject);

@@ -702,7 +702,7 @@ public sealed partial class GUIObject
 			RefreshFitting();
 			RefreshRotation();
 
-			active = _parentGuiObject.active;
+			active = _parentGuiObject.active && _parentGuiObject.visible;
 
 			return HasCharacterGameObjects();
 		}
@@ -807,7 +807,7 @@ public sealed partial class GUIObject
 				renderer = _textGameObject.GetComponent<MeshRenderer>();
 			}
 
-			active = _parentGuiObject.active;
+			active = _parentGuiObject.active && _parentGuiObject.visible;
 		}
 
 		public bool HasCharacterGameObjects()

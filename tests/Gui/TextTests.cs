@@ -35,5 +35,20 @@ namespace Tests.Gui
 			title._object.guiText = "";
 			Assert.Empty(TextMesh(title).vertices);
 		}
+
+		[Fact]
+		public void HiddenTextStaysHiddenWhenRebuilt()
+		{
+			GUIEd_Object score = GuiWorld.Element("score", 10, 10, 200, 40, "A");
+			GuiWorld.Screen("Menu", score);
+			new GameObject("flow").AddComponent<FlowLoader>().SetStartLocation();
+			score._object.visible = false;
+			Assert.False(GuiWorld.TextRenderer(score).enabled);
+
+			score._object.guiText = "AB";
+			Assert.False(GuiWorld.TextRenderer(score).enabled);
+			score._object.visible = true;
+			Assert.True(GuiWorld.TextRenderer(score).enabled);
+		}
 	}
 }

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests.Gui
 {
-	public class AnimationTests
+	public class AnimationTests : GuiTest
 	{
 		public AnimationTests()
 		{

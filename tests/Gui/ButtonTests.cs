@@ -11,7 +11,7 @@ namespace Tests.Gui
 		void OnPressed(GUIEd_Object o) { got.Add(o.name); }
 	}
 
-	public class ButtonTests
+	public class ButtonTests : GuiTest
 	{
 		public ButtonTests()
 		{

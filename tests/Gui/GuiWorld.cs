@@ -13,6 +13,16 @@ namespace Tests.Gui
 		void OnGUI() { Facades<DeepThoughtRoot>.Instance.message(Extensions.CreateMessage("guiEvent", "down")); }
 	}
 
+	// Puts back what GuiWorld.Boot points elsewhere, so later test classes find Assets/Resources again.
+	public abstract class GuiTest : System.IDisposable
+	{
+		public void Dispose()
+		{
+			Host.ResourcesRoot = null;
+			Application.isPlaying = true;
+		}
+	}
+
 	// Boots the GUI part of the root tree as the game's root XML and boot do, and builds screens as CreatePrefab does.
 	public static class GuiWorld
 	{

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests.Gui
 {
-	public class ImageTests
+	public class ImageTests : GuiTest
 	{
 		public ImageTests()
 		{
@@ -39,6 +39,10 @@ namespace Tests.Gui
 			Assert.Equal(2f, anchor.localScale.x);
 			Assert.Equal(90f, anchor.localRotation.eulerAngles.z, 3);
 			Assert.Equal(10f, Facades<GUIRenderFacade>.Instance.GetCamera("gui00").depth);
+
+			a._object.alphaInShader = 0.5f;
+			Assert.Equal(0.5f, a._object.alphaInShader);
+			Assert.NotEqual(0.5f, b.transform.Find("image anchor/image").GetComponent<MeshRenderer>().sharedMaterial.GetFloat("_Alpha"));
 		}
 	}
 }

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests.Gui
 {
-	public class KeyTests
+	public class KeyTests : GuiTest
 	{
 		public KeyTests()
 		{

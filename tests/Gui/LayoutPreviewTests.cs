@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests.Gui
 {
-	public class LayoutPreviewTests : System.IDisposable
+	public class LayoutPreviewTests : GuiTest
 	{
 		public LayoutPreviewTests()
 		{
@@ -12,11 +12,6 @@ namespace Tests.Gui
 			foreach (System.Type t in new[] { typeof(Facades<GUILayoutFacade>), typeof(Facades<LocalisationFacade>) })
 				((System.Collections.IList)t.GetField("facades", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
 			Application.isPlaying = false;
-		}
-
-		public void Dispose()
-		{
-			Application.isPlaying = true;
 		}
 
 		[Fact]

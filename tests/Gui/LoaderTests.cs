@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests.Gui
 {
-	public class LoaderTests
+	public class LoaderTests : GuiTest
 	{
 		public LoaderTests()
 		{

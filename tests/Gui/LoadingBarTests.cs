@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests.Gui
 {
-	public class LoadingBarTests
+	public class LoadingBarTests : GuiTest
 	{
 		public LoadingBarTests()
 		{

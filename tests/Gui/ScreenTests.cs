@@ -13,7 +13,7 @@ namespace Tests.Gui
 		void OnLocationChange(string[] args) { calls.Add("loc:" + args[0] + "," + args[1]); }
 	}
 
-	public class ScreenTests
+	public class ScreenTests : GuiTest
 	{
 		public ScreenTests()
 		{

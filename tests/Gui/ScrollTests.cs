@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests.Gui
 {
-	public class ScrollTests
+	public class ScrollTests : GuiTest
 	{
 		GUIEd_Object box, container, contents, bar, thumb;
 		GUIScrollArea scroll;

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests.Gui
 {
-	public class TextLayoutTests
+	public class TextLayoutTests : GuiTest
 	{
 		public TextLayoutTests()
 		{

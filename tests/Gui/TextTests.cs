@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests.Gui
 {
-	public class TextTests
+	public class TextTests : GuiTest
 	{
 		public TextTests()
 		{

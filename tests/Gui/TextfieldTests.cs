@@ -10,7 +10,7 @@ namespace Tests.Gui
 		void OnEntered(GUIEd_Textfield field) { got.Add(field.Text); }
 	}
 
-	public class TextfieldTests
+	public class TextfieldTests : GuiTest
 	{
 		GUIEd_Textfield field;
 		GUIEd_Object label;

@@ -289,7 +289,7 @@ public class GUIFont : DeepThought.Neuron
                 // initialise uv coordinates
                 Rect uvCoOrds = new Rect(thisChar._xCoOrd, thisChar._yCoOrd, thisChar._width, thisChar._height);
 
-                // scale the uv co-ordinates down from our pixel height
+                // scale the uv co-ordinates down from the atlas size (x by its width, y by its height)
                 float oneOverScaleH = 1.0f / _pFontScaleH;
                 uvCoOrds.x /= _pFontScaleW;
                 uvCoOrds.y *= oneOverScaleH;

@@ -23,6 +23,7 @@ namespace UnityEngine
 		static HashSet<KeyCode> frameDown = new HashSet<KeyCode>();
 		static HashSet<KeyCode> frameUp = new HashSet<KeyCode>();
 		static string typed = "";
+		static readonly List<Touch> touches = new List<Touch>();
 
 		public static Vector3 mousePosition { get; private set; }
 
@@ -76,12 +77,12 @@ namespace UnityEngine
 
 		public static int touchCount
 		{
-			get { return 0; }
+			get { return touches.Count; }
 		}
 
 		public static Touch GetTouch(int index)
 		{
-			throw new ArgumentOutOfRangeException(nameof(index));
+			return touches[index];
 		}
 
 		static (KeyCode[], KeyCode[]) Axis(string name)
@@ -116,6 +117,16 @@ namespace UnityEngine
 		public static void SetString(string text)
 		{
 			typed += text;
+		}
+
+		// Stand-in only: the fingers on the screen (bottom-left origin, like mousePosition); no arguments lifts them all.
+		public static void SetTouches(params (float x, float y, TouchPhase phase)[] fingers)
+		{
+			touches.Clear();
+			foreach ((float x, float y, TouchPhase phase) f in fingers)
+			{
+				touches.Add(new Touch { position = new Vector2(f.x, f.y), phase = f.phase });
+			}
 		}
 
 		// The GUI events of this frame: a key press or release each, then the repaint.
@@ -153,6 +164,7 @@ namespace UnityEngine
 			pressed.Clear();
 			released.Clear();
 			typed = "";
+			touches.Clear();
 			NextFrame();
 			mousePosition = Vector3.zero;
 		}

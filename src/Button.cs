@@ -3,8 +3,8 @@
  * visuals named Rollover, Down and Locked, plays the configured sounds, and switches to a hand
  * cursor while any button is hovered. Awake tags each button so that InitAll can find it, Start
  * runs Init, and nothing reacts until Init has wired the callbacks. A static list of hovered
- * buttons, shared by all instances, decides when the default cursor comes back. Locking ignores all input until it is
- * cleared.
+ * buttons, shared by all instances, decides when the default cursor comes back. Locking ignores
+ * all input until it is cleared.
  */
 using UnityEngine;
 using System.Collections.Generic;

@@ -161,6 +161,7 @@ public class GUIFont : DeepThought.Neuron
 			DeepThought.Neuron.cheapMode = true;
 			_pRootFontNeuron = DeepThought.Neuron.generate(fontText.text, null);
 			DeepThought.Neuron.cheapMode = false;
+			InitialiseKerning();
 
 			if (_nextLinkFacadePort > -1)
 			{
@@ -288,12 +289,12 @@ public class GUIFont : DeepThought.Neuron
                 // initialise uv coordinates
                 Rect uvCoOrds = new Rect(thisChar._xCoOrd, thisChar._yCoOrd, thisChar._width, thisChar._height);
 
-                // scale the uv co-ordinates down from our pixel height
+                // scale the uv co-ordinates down from the atlas size (x by its width, y by its height)
                 float oneOverScaleH = 1.0f / _pFontScaleH;
-                uvCoOrds.x *= oneOverScaleH;
+                uvCoOrds.x /= _pFontScaleW;
                 uvCoOrds.y *= oneOverScaleH;
                 uvCoOrds.y = 1.0f - uvCoOrds.y;
-                uvCoOrds.width *= oneOverScaleH; 
+                uvCoOrds.width /= _pFontScaleW; 
                 uvCoOrds.height *= oneOverScaleH; 
 
                 // do kerning pairs

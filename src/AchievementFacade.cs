@@ -389,16 +389,16 @@ public class Achievement
 			Facades<AchievementsFacade>.Instance.NotifyObjectsOfAchievement(this, true, fromSave);
 			
 			// check for time stamp preference
-			if (AchievementsFacade.UsesTimestamps)
+			if (AchievementsFacade.UsesTimestamps && !fromSave)
 			{
 				Neuron timeStampNode = _valueNode.getChild("completedTimestamp", true);
 				timeStampNode.Text = DateTime.Now.ToBinary().ToString();
 			}
 			
-			// issue all rewards
+			// issue all rewards (a save already holds them)
 			foreach(AchievementReward rew in _rewards)
 			{
-				rew.IssueReward();
+				if (!fromSave) rew.IssueReward();
 			}
 		}
 		else

@@ -473,7 +473,7 @@ public class AchievementsFacade : Neuron
 		
 		saveDataContainer.merge(xmlString);
 		
-		if(saveDataContainer.getName() != CURRENT_PLAYER_NAME)
+		if(saveDataContainer.tryGetChild(CURRENT_PLAYER_NAME) != null)
 		{
 			saveDataContainer = saveDataContainer.tryGetNeuron(CURRENT_PLAYER_NAME);
 		}

@@ -352,11 +352,8 @@ public class PlayerDataFacade : Neuron {
 	}
 
     public int levelPointsToSpend {
-        get {
-			if(Application.isEditor) {
-			}
-			return 0;
-		}
+        // One point per level reached after the first, less those spent, up to what is left to spend.
+        get { return Mathf.Clamp(level - 1 - pointsSpent, 0, possiblePointsLeftToSpend); }
 	}
 
 	public int pointsSpent {

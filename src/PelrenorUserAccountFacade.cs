@@ -121,6 +121,13 @@ public class PelrenorUserAccountFacade : Neuron
 	
 	private void HandleLoadSuccess(Neuron server_data)
 	{
+		_server_data = server_data;
+		Facades<SaveDataFacade>.Instance.LoadFromServerData(server_data);
+		if (_screenCallbackSucess != null)
+		{
+			_screenCallbackSucess();
+			_screenCallbackSucess = null;
+		}
 	}
 	
 	private void HandleLoadFail()

@@ -13,7 +13,7 @@ namespace Tests.Facades
 			boot.SendMessage("BindApplicationNeurons");
 			NeuronFactoryStore.add<Probe>("probe");
 			DeepThoughtRoot root = Neuron.generate("<root>" + facadesXml + "</root>") as DeepThoughtRoot;
-			root.message(Extensions.CreateMessage(Neuron.INITIALISE_STRING, Neuron.DOWN_STRING));
+			root.Initialise(null);
 			return root;
 		}
 

@@ -35,6 +35,7 @@ namespace Tests.Facades
 			Console.SetOut(console);
 			console.Write(output);
 			LEGOIDFacade.EMULATE_SERVER_LOCALLY = false;
+			File.Delete(PlayerPrefs.filePath);
 		}
 
 		void Build()

@@ -47,6 +47,7 @@ namespace Tests.Facades
 	public class Probe : Neuron
 	{
 		public readonly System.Collections.Generic.List<string> heard = new System.Collections.Generic.List<string>();
+		public Neuron last;
 
 		public Probe(Neuron parent, CreationParameters parameters) : base(parent, parameters)
 		{
@@ -55,6 +56,7 @@ namespace Tests.Facades
 		public override void onMessage(Neuron messageItem, Neuron resultItem)
 		{
 			heard.Add(messageItem.getName());
+			last = messageItem;
 		}
 	}
 }

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests.Facades
 {
-	public class SaveDataTests
+	public class SaveDataTests : IDisposable
 	{
 		const string Save = "<SaveDataFacade name=\"SaveDataFacade\"><node name=\"targets\">"
 			+ "<node name=\"playerStats\" value=\"/PlayerDataFacade/playerStats\"/><node name=\"upgrades\" value=\"/PlayerDataFacade/upgrades\"/>"
@@ -17,6 +17,11 @@ namespace Tests.Facades
 			PlayerPrefs.filePath = Path.Combine(Path.GetTempPath(), "facades-tests-" + Guid.NewGuid().ToString("N") + ".json");
 			Host.Reset();
 			SaveDataFacade.TITLE_SAVE_KEY = "pelrenor2012";
+		}
+
+		public void Dispose()
+		{
+			File.Delete(PlayerPrefs.filePath);
 		}
 
 		DeepThoughtRoot root;

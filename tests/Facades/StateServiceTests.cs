@@ -40,6 +40,7 @@ namespace Tests.Facades
 			});
 			Assert.StartsWith("State service stand-in", server.StandardOutput.ReadLine());
 
+			PlayerPrefs.filePath = Path.Combine(Path.GetTempPath(), "facades-tests-" + Guid.NewGuid().ToString("N") + ".json");
 			Host.Reset();
 			LEGOIDFacade.EMULATE_SERVER_LOCALLY = false;
 			AStateServiceRequest.clearCache();
@@ -54,6 +55,7 @@ namespace Tests.Facades
 		{
 			server.Kill();
 			server.WaitForExit();
+			File.Delete(PlayerPrefs.filePath);
 		}
 
 		void Page(string method)
@@ -106,6 +108,25 @@ namespace Tests.Facades
 			heard.Clear();
 			Listen(new GetState(config, 1, 0));
 			Assert.StartsWith("failed ", heard[0]);
+		}
+
+		[Fact]
+		public void SignInServiceKeepsTheCloudSaveOnTheService()
+		{
+			Page("signin");
+			SaveDataFacade.TITLE_SAVE_KEY = "pelrenor2012";
+			Facades<DeepThoughtRoot>.Instance.add("<node name=\"settings\" music=\"true\"/>");
+			SaveDataFacade save = (SaveDataFacade)Facades<DeepThoughtRoot>.Instance.add("<SaveDataFacade name=\"SaveDataFacade\"><node name=\"targets\"><node name=\"settings\" value=\"/settings\"/></node></SaveDataFacade>");
+			save.Save("settings");
+			Facades<LEGOIDFacade>.Instance.SaveState(save, probe);
+			Until(() => probe.heard.Count > 0);
+			Assert.Equal(UserAccountFacade.SAVE_STATE_SUCCESS, probe.heard[0]);
+
+			AStateServiceRequest.clearCache();
+			Facades<LEGOIDFacade>.Instance.LoadState(save, probe);
+			Until(() => probe.heard.Count > 1);
+			Assert.Equal(UserAccountFacade.LOAD_STATE_SUCCESS, probe.heard[1]);
+			Assert.Equal("true", probe.last.getText("savedata/settings/music"));
 		}
 
 		[Fact]

@@ -83,6 +83,28 @@ namespace Tests.Facades
 		}
 
 		[Fact]
+		public void WithoutASignedInUserTheScreenHearsFailAndNothingIsGranted()
+		{
+			string result = "";
+			Facades<PelrenorUserAccountFacade>.Instance.CheckSignIn(() => result += "success", () => result += "fail");
+			Assert.Equal("fail", result);
+
+			Probe probe = (Probe)Facades<DeepThoughtRoot>.Instance.add("<probe name=\"probe\"/>");
+			Facades<LEGOIDFacade>.Instance.SaveState(Facades<SaveDataFacade>.Instance, probe);
+			Facades<LEGOIDFacade>.Instance.LoadState(Facades<SaveDataFacade>.Instance, probe);
+			Facades<LEGOIDFacade>.Instance.RedeemCode("FREE-LEVELS", probe);
+			Assert.Equal(new[] { UserAccountFacade.SAVE_STATE_FAIL, UserAccountFacade.LOAD_STATE_FAIL, UserAccountFacade.VALIDATION_RESULT }, probe.heard);
+			Assert.Equal(0f, probe.last.getNumber(UserAccountFacade.VALIDATION_RESULT));
+
+			account.ShowUserNotification("a", "b", "ok", () => result += " ok", "cancel", () => result += " cancel");
+			Assert.Contains("[page] showDualButtonDialog(", output.ToString());
+			Page("UserNotificationRefuse");
+			Page("UserNotificationAccept");
+			Assert.Equal("fail cancel", result);
+			Assert.True(Facades<GUILayoutFacade>.Instance.interactive);
+		}
+
+		[Fact]
 		public void FriendCallsHaveNoEmulationAndAnswerFail()
 		{
 			Probe probe = (Probe)Facades<DeepThoughtRoot>.Instance.add("<probe name=\"probe\"/>");

@@ -1,15 +1,22 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using DeepThought;
 using UnityEngine;
 using Xunit;
 
 namespace Tests.Facades
 {
-	public class AchievementsTests
+	public class AchievementsTests : IDisposable
 	{
 		public AchievementsTests()
 		{
 			Host.Reset();
+		}
+
+		public void Dispose()
+		{
+			Host.ResourcesRoot = null;
 		}
 
 		[Fact]
@@ -43,6 +50,36 @@ namespace Tests.Facades
 			Assert.Same(clicker, achievements.GetAchievementsByTag("menu")[0]);
 			Assert.Same(clicker, achievements.GetAchievementsByCategory("mainMenu")[0]);
 		}
+		[Fact]
+		public void MasterRuleCountsMetRequirementsAndBadDefinitionsAreSkipped()
+		{
+			string dir = AppContext.BaseDirectory;
+			while (!File.Exists(Path.Combine(dir, "Game.slnx")))
+			{
+				dir = Path.GetDirectoryName(dir);
+			}
+			Host.ResourcesRoot = Path.Combine(dir, "tests", "Facades", "Data");
+			DeepThoughtRoot root = FacadeTree.Build(FacadeTree.Statistics.Replace("<node name=\"points\">", "<node name=\"title\"><node name=\"categories\"><node name=\"mainMenu\"/></node></node><node name=\"points\">")
+				+ "<AchievementsFacade name=\"AchievementsFacade\"/>");
+			StatisticsFacade statistics = Facades<StatisticsFacade>.Instance;
+			Achievement anyTwo = Facades<AchievementsFacade>.Instance.GetAchievementByKey("mainMenu.anyTwo");
+
+			Assert.Null(Facades<AchievementsFacade>.Instance.GetAchievementByKey("mainMenu.noCategory"));
+			Assert.Equal(3, anyTwo.Requirements.Count);
+			statistics.modifyStat("mainMenu", "clicks", 2f);
+			Assert.True(anyTwo.GetRequirement("twoClicks").HasCompleted);
+			Assert.False(anyTwo.GetRequirement("fewClicks").HasCompleted);
+			Assert.Equal(0.5f, anyTwo.Progress, 3);
+			statistics.modifyStat("mainMenu", "clicks", 1f);
+			statistics.modifyStat("mainMenu", "points", 1f);
+			Assert.Equal(0.5f, anyTwo.GetRequirement("points").Progress, 3);
+			Assert.False(anyTwo.HasCompleted);
+
+			statistics.modifyStat("mainMenu", "points", 1f);
+			Assert.True(anyTwo.HasCompleted);
+			Assert.Equal("champion", root.getText("StatisticsFacade/currentPlayer/mainMenu/title"));
+		}
+
 		[Fact]
 		public void SavedAchievementsMergeIntoANewTreeWithoutRewardingAgain()
 		{

@@ -520,6 +520,18 @@ public sealed class DeepThoughtBehaviour:MonoBehaviour
         _rootNode.LateUpdate();
     }
 
+    private void OnGUI()
+    {
+		if(_illegalDomain)
+			return;
+		if (_rootNode == null || Event.current.type == EventType.Repaint)
+        {
+            return;
+        }
+
+        _rootNode.GUIEvent();
+    }
+
     private void OnDrawGizmos()
     {
 		if(_illegalDomain)

@@ -2,7 +2,8 @@
  * Root of the node tree. Initialise caches the tick and lateTick child lists, registers this
  * object as a facade and sends an initialise message down the tree. After that, Update and
  * LateUpdate send one cached message per frame through each relay child of those lists. Relays
- * with no reference, or whose referenced node has a false enabled child, are skipped.
+ * with no reference, or whose referenced node has a false enabled child, are skipped. GUIEvent
+ * sends a guiEvent message down the tree.
  */
 using System.Collections.Generic;
 using DeepThought;
@@ -16,6 +17,7 @@ public sealed class DeepThoughtRoot : NeuronEx
     private DeepThoughtBehaviour _deepThoughtBehaviour;
     private Neuron tickMessage;
     private Neuron lateTickMessage;
+    private Neuron guiEventMessage;
     private Neuron tickRelayList;
     private Neuron lateTickRelayList;
     private Neuron enabledNeuron;
@@ -55,6 +57,7 @@ public sealed class DeepThoughtRoot : NeuronEx
         tickRelayList = tryGetChild(TICK_STRING);
         lateTickMessage = Extensions.CreateMessage("lateTick", null);
         lateTickRelayList = tryGetChild("lateTick");
+        guiEventMessage = Extensions.CreateMessage("guiEvent", DOWN_STRING);
 
         Facades<DeepThoughtRoot>.Register(this);
 
@@ -135,6 +138,10 @@ public sealed class DeepThoughtRoot : NeuronEx
 
     public void GUIEvent()
     {
+        if (initialised)
+        {
+            message(guiEventMessage);
+        }
     }
 
     public void DrawGizmos()

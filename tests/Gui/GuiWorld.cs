@@ -5,12 +5,12 @@ using UnityEngine;
 namespace Tests.Gui
 {
 	// Stands in for DeepThoughtBehaviour's frame callbacks (its domain check keeps the real one from running here);
-	// OnGUI sends the "guiEvent" that KeyboardShortcuts listen for (DeepThoughtRoot.GUIEvent is empty so far).
+	// OnGUI passes GUI events to the root, which sends the "guiEvent" that KeyboardShortcuts listen for.
 	public class Ticker : MonoBehaviour
 	{
 		void Update() { Facades<DeepThoughtRoot>.Instance.Update(); }
 		void LateUpdate() { Facades<DeepThoughtRoot>.Instance.LateUpdate(); }
-		void OnGUI() { Facades<DeepThoughtRoot>.Instance.message(Extensions.CreateMessage("guiEvent", "down")); }
+		void OnGUI() { if (Event.current.type != EventType.Repaint) Facades<DeepThoughtRoot>.Instance.GUIEvent(); }
 	}
 
 	// Puts back what GuiWorld.Boot points elsewhere, so later test classes find Assets/Resources again.

@@ -75,12 +75,13 @@ public class Sequence : Synapse
 		if (messageItem.getName() == TICK_STRING)
 		{
 			setValue("timer", Timer + UnityEngine.Time.deltaTime);
+			_timer = tryGetChild("timer");
 			Tick();
 		}
 	}
 	
 	/// <summary>
-	/// Sends the current step and advances while its time is not below Timer, so several steps can
+	/// Sends the current step and advances while Timer has reached its time, so several steps can
 	/// fire in one call. MoveNext's terminate ends the loop after the last step.
 	/// </summary>
 	void Tick()
@@ -91,7 +92,7 @@ public class Sequence : Synapse
 		Synapse synapse = _synapses[_currentSynapse] as Synapse;
 		float time = synapse.Time;
 		
-		while (time >= Timer && _active)
+		while (Timer >= time && _active)
 		{
 			synapse.Send();
 			MoveNext();

@@ -46,14 +46,13 @@ public class VectorNeuron : NeuronEx
 	
 	private void SetVectorValue(Vector4 value)
 	{
+		_vector = value;
 		_refreshEnabled = false;
 		x = value.x;
 		y = value.y;
 		z = value.z;
 		w = value.w;
 		_refreshEnabled = true;
-		
-		_vector = value;
 	}
 
 	private void RefreshVectorValue()

@@ -103,6 +103,7 @@ namespace Tests.Framework
 			Assert.Equal("Starts a level", loc.GetStringDescription("Menu.Play"));
 			Assert.Equal("EN_UK|DE|JP", loc.GetMetadata("Languages", "list").Text);
 			Assert.Equal("Play", loc.GetNode("Menu").GetString("Play"));
+			Assert.Equal("Don't & \"go\" <now>", loc.GetString("Menu.Quit"));
 		}
 
 		[Fact]
@@ -112,7 +113,7 @@ namespace Tests.Framework
 			LocalisationFacade loc = Facades<LocalisationFacade>.Instance;
 			string log = Fw.Capture(() => Assert.Null(loc.GetNode("Menu.Nope")));
 
-			Assert.Equal("[Menu/Quit/EN_UK]", loc.GetString("Menu.Quit"));
+			Assert.Equal("[Menu/Stop/EN_UK]", loc.GetString("Menu.Stop"));
 			Assert.Null(loc.GetMetadata("Languages", "none"));
 			Assert.Contains("[warning] Could not find localisation path", log);
 			loc.UseDoubleText = true;

@@ -42,7 +42,8 @@ namespace Mono.Xml
 			}
 			if (text.Length > 0)
 			{
-				s.Text = SecurityElement.Escape(text.ToString());
+				// Text stays escaped like the attributes: .NET's Text getter unescapes once, so it is escaped twice here.
+				s.Text = SecurityElement.Escape(SecurityElement.Escape(text.ToString()));
 			}
 			return s;
 		}

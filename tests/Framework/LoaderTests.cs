@@ -20,6 +20,7 @@ namespace Tests.Framework
 		public void Dispose()
 		{
 			Host.ResourcesRoot = resources;
+			DeepThoughtBehaviour.DO_PAUSE_ASSET_LOADING = false;
 		}
 
 		[Fact]

@@ -92,6 +92,7 @@ namespace Tests.Boot
 			Assert.False(Facades<GUILayoutFacade>.Instance.GetDock("LevelSelect").active);
 			Assert.True(GameObject.Find("Intro(Clone)/playBtn/image anchor/image").renderer.enabled);
 			Assert.Equal("PLAY", Facades<LocalisationFacade>.Instance.GetString("Intro.play"));
+			Assert.Equal("Level 3", Facades<LevelDataFacade>.Instance.GetLevelName(3));
 			Assert.True(LEGOIDFacade.EMULATE_SERVER_LOCALLY);
 			Assert.Contains("Flow Location Has Changed From  to Intro", log.ToString());
 			Assert.DoesNotContain("[error]", log.ToString());

@@ -37,7 +37,7 @@ public class AchievementUI : Neuron
     private void OnAchievementComplete(Neuron messageItem)
     {
         String achiName = messageItem.getChild("achievementName").Text;
-        Achievement achi = null;
+        Achievement achi = AchievementsFacade.GetInstance().GetAchievementByKey(achiName);
         if (achi == null)
             return;
 
@@ -55,7 +55,7 @@ public class AchievementUI : Neuron
     private void OnAchievementUpdate(Neuron messageItem)
     {
         String achiName = messageItem.getChild("achievementName").Text;
-        Achievement achi = null;
+        Achievement achi = AchievementsFacade.GetInstance().GetAchievementByKey(achiName);
         if (achi == null)
             return;
 
@@ -92,7 +92,8 @@ public class AchievementUI : Neuron
 
         Debug.Log("Initialising " + _dock.getName());
 
-        List<Achievement> achievements = null;
+        AchievementsFacade.GetInstance().RegisterNotificationObject(this);
+        List<Achievement> achievements = new List<Achievement>(AchievementsFacade.GetInstance().AchievementLookup.Values);
 
         if (achievements == null)
             return;

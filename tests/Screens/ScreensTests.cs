@@ -387,5 +387,53 @@ namespace Tests.Screens
 			Assert.False(Find("damage/upgradeBtn", "CharacterUpgrade").active);
 			Assert.Contains("TRACKING: UPGRADE [damage01]", log.ToString());
 		}
+
+		[Fact]
+		public void AchievementUIListsTheAchievementsAndUpdatesThem()
+		{
+			Neuron dock = Facades<GUILayoutFacade>.Instance.GetDock("Achievements");
+			Neuron entry = dock.getChild("clicker");
+			Assert.IsType<GUIObject>(entry);
+			Assert.Equal("clicker", entry.getText("AchievementName/textid"));
+			Assert.False(((GUIObject)entry).active);
+
+			Facades<StatisticsFacade>.Instance.modifyStat("mainMenu", "clicks", 5f);
+			Host.Frame();
+			Assert.Equal("50%", entry.getText("AchievementProgress/textid"));
+			Facades<StatisticsFacade>.Instance.modifyStat("mainMenu", "clicks", 5f);
+			Host.Frame();
+			Assert.Equal("100%", entry.getText("AchievementProgress/textid"));
+			Assert.Equal("AchievementUI/achiunlocked", entry.getText("CompletedIcon/image"));
+		}
+
+		[Fact]
+		public void GameScreenUnderADockLoadsItsSceneAndShowsTheHudDock()
+		{
+			Neuron root = Facades<GUILayoutFacade>.Instance.getChild("root");
+			GUIScreenDock hud = (GUIScreenDock)root.add("<dock name=\"HUD\"/>");
+			GUIScreenDock dock = (GUIScreenDock)root.add("<dock name=\"Level\"><Game name=\"game\"/></dock>");
+			dock.message(Extensions.CreateMessage("initialise", "down"));
+			Assert.False(hud.active);
+
+			dock.active = true;
+			Host.Frame();
+			Assert.Equal("Level_Ice", Application.loadedLevelName);
+			Assert.True(hud.active);
+
+			dock.active = false;
+			Host.Frame();
+			Assert.Equal("Main", Application.loadedLevelName);
+			Assert.False(hud.active);
+		}
+
+		[Fact]
+		public void FpsCounterLogsFramesPerSecondAndApplyVersionWritesTheLabel()
+		{
+			log.GetStringBuilder().Clear();
+			Host.Frames(51);
+			Assert.Contains(Environment.NewLine + "51" + Environment.NewLine, Environment.NewLine + log);
+			ToLevelSelect();
+			Assert.Equal("v2.0", Find("version", "LevelSelect").guiText);
+		}
 	}
 }

@@ -367,7 +367,7 @@ public class HUD : MonoBehaviour
 	
 	public static void ClearElements()
 	{
-		Instance.elementsToShrink = new List<EElement>(Instance.elements);
+		Instance.elementsToShrink = new List<EElement>(LevelLoader.Instance._level == ELevel.CLASSIC ? Instance.elementsClassic : Instance.elements);
 		Instance.ShrinkNextElement();
 	}
 	
@@ -384,7 +384,7 @@ public class HUD : MonoBehaviour
 	
 	public void PulseElements()
 	{
-		Instance.elementsToPulse = new List<EElement>(Instance.elements);
+		Instance.elementsToPulse = new List<EElement>(LevelLoader.Instance._level == ELevel.CLASSIC ? Instance.elementsClassic : Instance.elements);
 		PulseNextElement();
 	}
 	

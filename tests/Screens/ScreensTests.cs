@@ -234,6 +234,9 @@ namespace Tests.Screens
 			Assert.Matches(@"^1:\d\d\.\d\d$", Find("TopBar/timer", "Game").guiText);
 			Assert.True(Find("help/help2", "Game").active);
 			Assert.False(Find("help/help1", "Game").active);
+			HUD.Instance.PulseElements();
+			Assert.True(Find("TopBar/elementHolster/TURTLE_R_CLASSIC_ON", "Game").visible);
+			Assert.False(Find("TopBar/elementHolster/TURTLE_R_ON", "Game").visible);
 
 			HUD.instructionsVisible = true;
 			Time.timeScale = 0f;
@@ -330,10 +333,10 @@ namespace Tests.Screens
 			Assert.Equal("12", Find("resultsPanel/record", "Results").guiText);
 			Assert.Equal("CONGRATULATIONS!", Find("resultsPanel/message", "Results").guiText);
 
-			Click("bottomBar/menuBtn", "Results");
-			Host.Frame();
-			Assert.Equal("LevelSelect", Location);
-			Assert.Equal("Blank", Application.loadedLevelName);
+			Time.timeScale = 0.5f;
+			Click("bottomBar/replayBtn", "Results");
+			Assert.Equal("Game", Location);
+			Assert.Equal(1f, Time.timeScale);
 		}
 
 		[Fact]

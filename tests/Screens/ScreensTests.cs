@@ -270,6 +270,9 @@ namespace Tests.Screens
 			Click("continueBtn", "Pause");
 			Assert.Equal("Game", Location);
 			Assert.Equal(1f, Time.timeScale);
+			Click("TopBar/pauseBtn", "Game");
+			Press(KeyCode.Escape);
+			Assert.Equal("Game", Location);
 
 			Click("TopBar/pauseBtn", "Game");
 			Click("restartBtn", "Pause");

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Animation: named states over clips; playing only switches states (time advances with a later issue).
+// Stand-in for UnityEngine.Animation: named states over its clips (the default clip and the `animations` list); the frame loop advances playing states.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -7,17 +7,45 @@ namespace UnityEngine
 	public class Animation : Behaviour, IEnumerable
 	{
 		public AnimationClip clip;
-		private List<AnimationState> _states = new List<AnimationState>();
+		public AnimationClip[] animations = new AnimationClip[0];
+		private List<AnimationState> _states;
 
 		internal List<AnimationState> states
 		{
 			get
 			{
+				if (_states == null)
+				{
+					_states = new List<AnimationState>();
+					foreach (AnimationClip c in animations)
+					{
+						_states.Add(new AnimationState(c, c.name));
+					}
+				}
 				if (clip != null && !_states.Exists(state => state.name == clip.name))
 				{
 					_states.Add(new AnimationState(clip, clip.name));
 				}
 				return _states;
+			}
+		}
+
+		// Called by the frame loop after Update: each playing state's time moves on by the scaled frame time and its speed.
+		internal static void Advance(float deltaTime)
+		{
+			foreach (GameObject g in GameObject.scene.ToArray())
+			{
+				Animation a = g.activeInHierarchy ? g.GetComponent<Animation>() : null;
+				if (a != null && a.enabled)
+				{
+					foreach (AnimationState state in a.states)
+					{
+						if (state.enabled)
+						{
+							state.time += deltaTime * state.speed;
+						}
+					}
+				}
 			}
 		}
 
@@ -36,9 +64,9 @@ namespace UnityEngine
 			AnimationState old = this[newName];
 			if (old != null)
 			{
-				_states.Remove(old);
+				states.Remove(old);
 			}
-			_states.Add(new AnimationState(clip, newName));
+			states.Add(new AnimationState(clip, newName));
 		}
 
 		public bool Play()
@@ -58,7 +86,7 @@ namespace UnityEngine
 			{
 				return false;
 			}
-			foreach (AnimationState state in _states)
+			foreach (AnimationState state in states)
 			{
 				if (state != target && (mode == PlayMode.StopAll || state.layer == target.layer))
 				{

@@ -1,8 +1,8 @@
-// Stand-in for UnityEngine.AnimationClip: a named clip with a length in seconds.
+// Stand-in for UnityEngine.AnimationClip: a named clip with a length in seconds (a placeholder clip, with no data, lasts one second).
 namespace UnityEngine
 {
 	public class AnimationClip : Object
 	{
-		public float length;
+		public float length = 1f;
 	}
 }

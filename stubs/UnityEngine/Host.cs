@@ -49,6 +49,7 @@ namespace UnityEngine
 			destroys.Clear();
 			fixedTime = 0f;
 			Time.Reset();
+			Physics.Reset();
 			Input.Reset();
 			Application.Reset();
 			PlayerPrefs.Reset();
@@ -77,6 +78,7 @@ namespace UnityEngine
 				Time.inFixedStep = false;
 			}
 			Broadcast("Update");
+			Animation.Advance(Time.deltaTime);
 			foreach (Coroutine c in coroutines.ToArray())
 			{
 				c.Resume(false);

@@ -9,7 +9,11 @@ namespace Tests.Game
 	{
 		public static Neuron root;
 
-		public static void Facades(bool flow)
+		const string Worlds = "<node name=\"world\"><node name=\"cumulativeKills\" value=\"0\"/><node name=\"cumulativePickups\" value=\"0\"/><node name=\"cumulativeTimePlayed\" value=\"0\"/><node name=\"bestStreak\" value=\"0\"/></node>";
+		const string Medals = "<node name=\"Bronze\" value=\"10\"/><node name=\"Silver\" value=\"20\"/><node name=\"Gold\" value=\"30\"/>";
+
+		// With data: the player's data (xp 100 for level 2, then 150 more) and the medal table for levels 1 and 3, both initialised.
+		public static void Facades(bool flow, bool data = false)
 		{
 			TrackingFacade.StaticInitialise();
 			NeuronFactoryStore.add<AudioFacade>("AudioFacade");
@@ -22,7 +26,18 @@ namespace Tests.Game
 			Unregister<LevelDataFacade>();
 			root = Neuron.generate("<root><TrackingFacade name=\"trackingFacade\"><DebugTracker name=\"debug\"/></TrackingFacade><AudioFacade name=\"audioFacade\"/>" +
 				(flow ? "<FlowFacade name=\"flowFacade\"><node name=\"Game\"><node name=\"Pause\" value=\"Pause\"/><node name=\"Results\" value=\"Results\"/></node><node name=\"Pause\"/><node name=\"Results\"/></FlowFacade>" : "") +
+				(data ? "<PlayerDataFacade name=\"playerData\">" +
+				"<node name=\"playerStats\"><node name=\"totalxp\" value=\"0\"/><node name=\"worlds\">" + Worlds + Worlds + Worlds + "</node></node>" +
+				"<node name=\"upgrades\"><stat name=\"damage\" value=\"1\"/><stat name=\"lives\" value=\"0\"/><stat name=\"speed\" value=\"0\"/></node>" +
+				"<node name=\"xpPerLevel\"><node name=\"start\" value=\"100\"/><node name=\"increment\" value=\"50\"/></node>" +
+				"<node name=\"localSettings\"><stat name=\"music\" value=\"true\"/><stat name=\"sfx\" value=\"true\"/></node></PlayerDataFacade>" +
+				"<LevelDataFacade name=\"levelData\"><node name=\"levels\"><node name=\"level1\">" + Medals + "</node><node name=\"level3\">" + Medals + "</node></node></LevelDataFacade>" : "") +
 				"</root>");
+			if (data)
+			{
+				root.getChild("playerData").message(Extensions.CreateMessage(Neuron.INITIALISE_STRING));
+				root.getChild("levelData").message(Extensions.CreateMessage(Neuron.INITIALISE_STRING));
+			}
 			if (flow)
 			{
 				Facades<FlowFacade>.Instance.SetLocation("Game");
@@ -45,9 +60,9 @@ namespace Tests.Game
 		}
 
 		// Level 3 (new) or 1 (classic): ground from x -20 to 20 with its top at y 0, walls at both ends.
-		public static LevelController Level(int n, bool flow = false, bool quiet = true)
+		public static LevelController Level(int n, bool flow = false, bool quiet = true, bool data = false)
 		{
-			Facades(flow);
+			Facades(flow, data);
 			Application.LoadLevel("level" + n);
 			Host.Frame();
 			LevelLoader loader = new GameObject("LevelLoader").AddComponent<LevelLoader>();

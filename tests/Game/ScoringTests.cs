@@ -1,0 +1,45 @@
+using UnityEngine;
+using Xunit;
+using static Tests.Game.Play;
+
+namespace Tests.Game
+{
+	public class ScoringTests
+	{
+		public ScoringTests()
+		{
+			Host.Reset();
+		}
+
+		[Fact]
+		public void EachKillAddsKillPointsAndXpAndALevelUpEarnsAPoint()
+		{
+			LevelController level = Level(3, data: true);
+			PlayerDataFacade data = Facades<PlayerDataFacade>.Instance;
+			Character player = Player();
+			CharacterSpawner spawner = level.transform.Find("EnemySpawner4").GetComponent<CharacterSpawner>();
+			for (int i = 0; i < 10; i++)
+			{
+				spawner.spawn(ResourceLoader.GetPrefabRef("Characters/Character_FOOT_SOLDIER"), 0.1f, "");
+				Host.Frames(30);
+				spawner.lastObjectSpawned.GetComponent<Character>().kill();
+				Host.Frame();
+				Assert.Equal(i + 1, level.numEnemiesKilled);
+				Assert.Equal(10 * (i + 1), data.totalxp);
+				Assert.Equal(i < 9 ? 0 : 1, level.levelPointsEarned);
+			}
+			Assert.Equal(2, data.level);
+
+			// A boss counts its own kill points; falling off is no kill.
+			spawner.spawn(ResourceLoader.GetPrefabRef("Characters/Character_SHREDDER"), 0.1f, "");
+			Host.Frames(30);
+			spawner.lastObjectSpawned.GetComponent<Character>().kill();
+			Assert.Equal(15, level.numEnemiesKilled);
+			spawner.spawn(ResourceLoader.GetPrefabRef("Characters/Character_FOOT_SOLDIER"), 0.1f, "");
+			Host.Frames(30);
+			spawner.lastObjectSpawned.GetComponent<Character>().die(Character.DeathType.FELL);
+			Assert.Equal(15, level.numEnemiesKilled);
+			Assert.Equal(200, data.totalxp);
+		}
+	}
+}

@@ -43,6 +43,7 @@ namespace Tests.Game
 			Assert.Equal(4, player.hitPoints);
 
 			ElementSpawner bandanas = level.transform.Find("ElementSpawner").GetComponent<ElementSpawner>();
+			bandanas.autoSpawn = false;
 			bandanas.gameObject.SetActive(true);
 			ElementPickup pickup = bandanas.spawn().GetComponent<ElementPickup>();
 			Assert.NotEqual(EElement.TURTLE, pickup.type);

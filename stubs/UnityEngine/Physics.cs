@@ -96,14 +96,20 @@ namespace UnityEngine
 				}
 			}
 			Dictionary<Collider, Rigidbody> attached = new Dictionary<Collider, Rigidbody>();
+			Dictionary<Collider, Bounds> fixedBounds = new Dictionary<Collider, Bounds>();
 			foreach (Collider c in colliders)
 			{
 				attached[c] = AttachedBody(c);
+				if (!c.isTrigger && !Moves(attached[c]))
+				{
+					fixedBounds[c] = c.bounds;
+				}
 			}
 			foreach (Rigidbody body in bodies)
 			{
-				Move(body, dt, colliders, attached);
+				Move(body, dt, colliders, attached, fixedBounds);
 			}
+			Bounds[] boxes = colliders.ConvertAll(c => c.bounds).ToArray();
 			HashSet<(Collider, Collider)> nowTriggers = new HashSet<(Collider, Collider)>();
 			HashSet<(Collider, Collider)> nowContacts = new HashSet<(Collider, Collider)>();
 			for (int i = 0; i < colliders.Count; i++)
@@ -117,7 +123,7 @@ namespace UnityEngine
 						continue;
 					}
 					bool trigger = a.isTrigger || b.isTrigger;
-					if (Overlap(a.bounds, b.bounds, trigger ? 0f : 0.01f))
+					if (Overlap(boxes[i], boxes[j], trigger ? 0f : 0.01f))
 					{
 						(trigger ? nowTriggers : nowContacts).Add((a, b));
 					}
@@ -129,7 +135,7 @@ namespace UnityEngine
 			contacts = nowContacts;
 		}
 
-		static void Move(Rigidbody body, float dt, List<Collider> colliders, Dictionary<Collider, Rigidbody> attached)
+		static void Move(Rigidbody body, float dt, List<Collider> colliders, Dictionary<Collider, Rigidbody> attached, Dictionary<Collider, Bounds> fixedBounds)
 		{
 			RigidbodyConstraints frozen = body.constraints;
 			if (body.sleeping || (frozen & RigidbodyConstraints.FreezePosition) == RigidbodyConstraints.FreezePosition)
@@ -154,13 +160,13 @@ namespace UnityEngine
 				{
 					continue;
 				}
-				foreach (Collider other in colliders)
+				foreach (KeyValuePair<Collider, Bounds> other in fixedBounds)
 				{
-					if (other.isTrigger || Moves(attached[other]) || attached[other] == body || GetIgnoreLayerCollision(own.gameObject.layer, other.gameObject.layer))
+					if (attached[other.Key] == body || GetIgnoreLayerCollision(own.gameObject.layer, other.Key.gameObject.layer))
 					{
 						continue;
 					}
-					Bounds a = own.bounds, b = other.bounds;
+					Bounds a = own.bounds, b = other.Value;
 					if (!Overlap(a, b, 0f))
 					{
 						continue;
@@ -190,7 +196,7 @@ namespace UnityEngine
 					t.position += WithAxis(Vector3.zero, axis, push);
 					if (Axis(v, axis) * push < 0f)
 					{
-						v = WithAxis(v, axis, -Axis(v, axis) * Mathf.Max(own.material.bounciness, other.material.bounciness));
+						v = WithAxis(v, axis, -Axis(v, axis) * Mathf.Max(own.material.bounciness, other.Key.material.bounciness));
 					}
 				}
 			}

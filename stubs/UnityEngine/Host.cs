@@ -54,6 +54,7 @@ namespace UnityEngine
 			Application.Reset();
 			PlayerPrefs.Reset();
 			Resources.ClearCache();
+			Random.seed = 0;
 		}
 
 		public static void Frames(int n)

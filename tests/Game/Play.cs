@@ -24,6 +24,7 @@ namespace Tests.Game
 			Unregister<FlowFacade>();
 			Unregister<PlayerDataFacade>();
 			Unregister<LevelDataFacade>();
+			Unregister<GUILayoutFacade>();
 			root = Neuron.generate("<root><TrackingFacade name=\"trackingFacade\"><DebugTracker name=\"debug\"/></TrackingFacade><AudioFacade name=\"audioFacade\"/>" +
 				(flow ? "<FlowFacade name=\"flowFacade\"><node name=\"Game\"><node name=\"Pause\" value=\"Pause\"/><node name=\"Results\" value=\"Results\"/></node><node name=\"Pause\"/><node name=\"Results\"/></FlowFacade>" : "") +
 				(data ? "<PlayerDataFacade name=\"playerData\">" +

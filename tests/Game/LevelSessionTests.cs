@@ -1,3 +1,4 @@
+using System;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -6,22 +7,26 @@ using EState = LevelController.EState;
 
 namespace Tests.Game
 {
-	public class LevelSessionTests
+	// The level as the booted program plays it: LevelSelect, Loading, the Game screen's HUD, then Results.
+	public class LevelSessionTests : IDisposable
 	{
 		public LevelSessionTests()
 		{
 			Host.Reset();
-			// The HUD's screen is another part: here it is only the object the level talks to.
-			HUD.Instance = new GameObject("HUD").AddComponent<HUD>();
-			HUD.Instance.gameObject.SetActive(false);
 			typeof(LevelController).GetField("showInstructions", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
+		}
+
+		public void Dispose()
+		{
+			End();
 		}
 
 		[Fact]
 		public void IntroInstructionsTutorialWavesThenDeathRecordsStatsAndShowsResults()
 		{
-			LevelController level = Level(3, flow: true, quiet: false, data: true);
+			LevelController level = Booted(3);
 			Host.Frame();
+			Assert.Equal("Game", Facades<FlowFacade>.Instance.CurrentLocation);
 			Assert.Equal(EState.INTRO, level.state);
 			Vector3 introStart = GameObject.Find("CamIntroStartPos").transform.position;
 			Assert.Equal(introStart.x, level.camera.transform.position.x, 1);
@@ -32,7 +37,7 @@ namespace Tests.Game
 			Host.Frames(100);
 			Assert.Equal(0, Time.timeScale);
 
-			level.HideInstructions();
+			Click("instructions/okBtn", "Game");
 			Character player = Player();
 			Assert.Equal(EState.TUTORIAL, level.state);
 			Hold(KeyCode.RightArrow, 5);
@@ -47,29 +52,33 @@ namespace Tests.Game
 				Host.Frame();
 			}
 			Assert.Equal(EState.ENDED, level.state);
-			Assert.True(player.died);
+			Assert.True(level.player.died);
 			Assert.True(level.timeRemaining > 0);
 			Assert.True(Facades<PlayerDataFacade>.Instance.GetCumulativeTimeForWorld(3) > 1);
 			Host.Frames(140);
 			Assert.Equal("Game", Facades<FlowFacade>.Instance.CurrentLocation);
 			Host.Frames(20);
 			Assert.Equal("Results", Facades<FlowFacade>.Instance.CurrentLocation);
+			Assert.DoesNotContain("[error]", log.ToString());
 		}
 
 		[Fact]
 		public void ARestartSkipsTheIntroAndTheTimeRunningOutEndsTheLevel()
 		{
-			Level(3, flow: true, data: true);
-			PlayerPrefs.SetString("hasShownTutorial", "true");
 			typeof(LevelController).GetField("showInstructions", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-			LevelLoader.Instance.Restart();
+			Booted(1);
+			PlayerPrefs.SetString("hasShownTutorial", "true");
+			Host.Frame();
+			Click("TopBar/pauseBtn", "Game");
+			Click("restartBtn", "Pause");
+			Click("yesBtn", "popup");
 			LevelController level = LevelController.Instance;
 			Host.Frame();
+			Assert.Equal("Game", Facades<FlowFacade>.Instance.CurrentLocation);
 			Assert.Equal(EState.GAME, level.state);
 			level.maxEnemySpawnInterval = level.minEnemySpawnInterval = 1e6f;
 			level.transform.Find("ElementSpawner").gameObject.SetActive(false);
-			Character player = Player();
-			player.isAlwaysInvincible = true;
+			Player().isAlwaysInvincible = true;
 			for (int i = 0; i < 7000 && level.state != EState.ENDED; i++)
 			{
 				Host.Frame();
@@ -77,6 +86,9 @@ namespace Tests.Game
 			Assert.Equal(EState.ENDED, level.state);
 			Assert.Equal(0, level.timeRemaining);
 			Assert.InRange(Time.time, 120, 125);
+			Host.Frames(160);
+			Assert.Equal("Results", Facades<FlowFacade>.Instance.CurrentLocation);
+			Assert.DoesNotContain("[error]", log.ToString());
 		}
 	}
 }

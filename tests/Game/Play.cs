@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Reflection;
 using DeepThought;
 using UnityEngine;
@@ -24,6 +26,7 @@ namespace Tests.Game
 			Unregister<FlowFacade>();
 			Unregister<PlayerDataFacade>();
 			Unregister<LevelDataFacade>();
+			Unregister<GUILayoutFacade>();
 			root = Neuron.generate("<root><TrackingFacade name=\"trackingFacade\"><DebugTracker name=\"debug\"/></TrackingFacade><AudioFacade name=\"audioFacade\"/>" +
 				(flow ? "<FlowFacade name=\"flowFacade\"><node name=\"Game\"><node name=\"Pause\" value=\"Pause\"/><node name=\"Results\" value=\"Results\"/></node><node name=\"Pause\"/><node name=\"Results\"/></FlowFacade>" : "") +
 				(data ? "<PlayerDataFacade name=\"playerData\">" +
@@ -80,6 +83,61 @@ namespace Tests.Game
 				level.transform.Find("ElementSpawner").gameObject.SetActive(false);
 			}
 			return level;
+		}
+
+		public static StringWriter log;
+		static TextWriter stdout;
+		static string prefs;
+
+		// The program as a player starts it: booted from the DeepThought prefab, LevelSelect's play button, Loading;
+		// once the level's scene is in, its ground, walls and controller are placed as the scene holds them. End() undoes it.
+		public static LevelController Booted(int n)
+		{
+			prefs = PlayerPrefs.filePath;
+			PlayerPrefs.filePath = Path.Combine(Path.GetTempPath(), "play-" + Guid.NewGuid() + ".json");
+			Host.Reset();
+			foreach (string f in new[] { "_isLoadFinished", "assetsLoaded", "totalAssetsToLoad" })
+			{
+				typeof(DeepThoughtBehaviour).GetField(f, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, f[0] == '_' ? (object)false : 0);
+			}
+			typeof(LoadingBarGUITexture).GetField("shownAlready", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+			Time.timeScale = 1f;
+			stdout = Console.Out;
+			Console.SetOut(log = new StringWriter());
+			UnityEngine.Object.Instantiate(Resources.Load("DeepThought"));
+			Host.Frames(60);
+			Hold(KeyCode.Return, 1);
+			Click("playBtn" + (n == 1 ? 1 : 2), "LevelSelect");
+			// The stand-in's scenes are empty: once the load is asked for, the scene's objects are placed to come with it
+			// (the next frame finishes the load, starts them and follows Complete to the Game screen).
+			System.Collections.IList loads = (System.Collections.IList)typeof(Application).GetField("loads", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+			for (int i = 0; i < 200 && loads.Count == 0; i++)
+			{
+				Host.Frame();
+			}
+			GameObject[] scene = { Box("Ground", new Vector3(0, -0.5f, 0), new Vector3(40, 1, 10)), Box("WallLeft", new Vector3(-20.5f, 5, 0), new Vector3(1, 12, 10)),
+				Box("WallRight", new Vector3(20.5f, 5, 0), new Vector3(1, 12, 10)), ResourceLoader.Instantiate("LevelControllers/LevelController_" + n) };
+			Array.ForEach(scene, UnityEngine.Object.DontDestroyOnLoad);
+			return scene[3].GetComponent<LevelController>();
+		}
+
+		public static void End()
+		{
+			Console.SetOut(stdout);
+			File.Delete(PlayerPrefs.filePath);
+			PlayerPrefs.filePath = prefs;
+		}
+
+		// Moves the mouse onto the object, then presses and releases the left button.
+		public static void Click(string path, string screen)
+		{
+			Rect b = GUIObject.Find(path, screen).screenBounds;
+			Input.SetMouse(b.center.x, Facades<GUILayoutFacade>.Instance.ScreenHeight - b.center.y);
+			Host.Frame();
+			Input.SetMouseButton(0, true);
+			Host.Frame();
+			Input.SetMouseButton(0, false);
+			Host.Frame();
 		}
 
 		// Runs frames until the player has spawned and landed (its spin over and input unlocked).

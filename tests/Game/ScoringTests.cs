@@ -1,20 +1,33 @@
+using System;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using static Tests.Game.Play;
 
 namespace Tests.Game
 {
-	public class ScoringTests
+	public class ScoringTests : IDisposable
 	{
 		public ScoringTests()
 		{
 			Host.Reset();
 		}
 
-		[Fact]
-		public void EachKillAddsKillPointsAndXpAndALevelUpEarnsAPoint()
+		public void Dispose()
 		{
-			LevelController level = Level(3, data: true);
+			End();
+		}
+
+		[Fact]
+		public void EachKillAddsKillPointsXpAndTheHudScoreAndALevelUpEarnsAPoint()
+		{
+			LevelController level = Booted(3);
+			// As a restart starts it: no intro, tutorial already shown.
+			level.doSkipIntro = true;
+			PlayerPrefs.SetString("hasShownTutorial", "true");
+			typeof(LevelController).GetField("showInstructions", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+			level.maxEnemySpawnInterval = level.minEnemySpawnInterval = 1e6f;
+			level.transform.Find("ElementSpawner").gameObject.SetActive(false);
 			PlayerDataFacade data = Facades<PlayerDataFacade>.Instance;
 			Character player = Player();
 			CharacterSpawner spawner = level.transform.Find("EnemySpawner4").GetComponent<CharacterSpawner>();
@@ -25,6 +38,7 @@ namespace Tests.Game
 				spawner.lastObjectSpawned.GetComponent<Character>().kill();
 				Host.Frame();
 				Assert.Equal(i + 1, level.numEnemiesKilled);
+				Assert.Equal((i + 1).ToString(), GUIObject.Find("TopBar/scoreLbl", "Game").guiText);
 				Assert.Equal(10 * (i + 1), data.totalxp);
 				Assert.Equal(i < 9 ? 0 : 1, level.levelPointsEarned);
 			}
@@ -40,6 +54,8 @@ namespace Tests.Game
 			spawner.lastObjectSpawned.GetComponent<Character>().die(Character.DeathType.FELL);
 			Assert.Equal(15, level.numEnemiesKilled);
 			Assert.Equal(200, data.totalxp);
+			Assert.Equal("15", GUIObject.Find("TopBar/scoreLbl", "Game").guiText);
+			Assert.DoesNotContain("[error]", log.ToString());
 		}
 	}
 }

@@ -38,7 +38,7 @@ namespace Tests.Game
 			Assert.Equal(0, Time.timeScale);
 
 			Click("instructions/okBtn", "Game");
-			Character player = Player();
+			Player();
 			Assert.Equal(EState.TUTORIAL, level.state);
 			Hold(KeyCode.RightArrow, 5);
 			Assert.Equal(EState.TUTORIAL, level.state);

@@ -29,7 +29,7 @@ namespace Tests.Game
 			level.maxEnemySpawnInterval = level.minEnemySpawnInterval = 1e6f;
 			level.transform.Find("ElementSpawner").gameObject.SetActive(false);
 			PlayerDataFacade data = Facades<PlayerDataFacade>.Instance;
-			Character player = Player();
+			Player();
 			CharacterSpawner spawner = level.transform.Find("EnemySpawner4").GetComponent<CharacterSpawner>();
 			for (int i = 0; i < 10; i++)
 			{

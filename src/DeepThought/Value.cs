@@ -51,7 +51,8 @@ namespace DeepThought
 
 		public void copy(Value from)
 		{
-			set(from._text, from._reference, "Text");
+			bool flag;
+			set(from._text, from._reference, bool.TryParse(from._text, out flag) ? "Boolean" : "Text");
 		}
 
 		public int Int

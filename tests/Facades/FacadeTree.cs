@@ -1,3 +1,4 @@
+using System.Reflection;
 using DeepThought;
 using UnityEngine;
 
@@ -15,6 +16,19 @@ namespace Tests.Facades
 			DeepThoughtRoot root = Neuron.generate("<root>" + facadesXml + "</root>") as DeepThoughtRoot;
 			root.Initialise(null);
 			return root;
+		}
+
+		// Starts the program as the host does: the boot object from Assets/Resources, run until its load is done.
+		public static DeepThoughtRoot Boot()
+		{
+			foreach (string f in new[] { "_isLoadFinished", "_disableSaveOnExit", "assetsLoaded", "totalAssetsToLoad" })
+			{
+				typeof(DeepThoughtBehaviour).GetField(f, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, f[0] == '_' ? (object)false : 0);
+			}
+			typeof(LoadingBarGUITexture).GetField("shownAlready", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+			Object.Instantiate(Resources.Load("DeepThought"));
+			Host.Frames(60);
+			return Facades<DeepThoughtRoot>.Instance;
 		}
 
 		public const string Statistics = "<StatisticsFacade name=\"StatisticsFacade\"><node name=\"statisticDefinitions\">"

@@ -76,6 +76,16 @@ namespace Tests.Facades
 			Assert.Equal(11, player.GetCumulativeKillsForWorld(1));
 			Assert.NotEqual("", SaveDataFacade.GetLocalSaveData(SaveDataFacade.LOCAL_KEY, "playerStats"));
 		}
+
+		[Fact]
+		public void SoundSwitchedOffInTheProgramStaysOffAfterAQuit()
+		{
+			FacadeTree.Boot().getNeuron("PlayerDataFacade").message(Extensions.CreateMessage("toggleSfx"));
+			Application.Quit();
+			Host.Reset();
+			FacadeTree.Boot();
+			Assert.False(Facades<AudioFacade>.Instance.sfxEnabled);
+		}
 	}
 
 	public class Overridable : Neuron, IOverridable

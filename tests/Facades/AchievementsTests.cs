@@ -11,12 +11,14 @@ namespace Tests.Facades
 	{
 		public AchievementsTests()
 		{
+			PlayerPrefs.filePath = Path.Combine(Path.GetTempPath(), "facades-tests-" + Guid.NewGuid().ToString("N") + ".json");
 			Host.Reset();
 		}
 
 		public void Dispose()
 		{
 			Host.ResourcesRoot = null;
+			File.Delete(PlayerPrefs.filePath);
 		}
 
 		[Fact]
@@ -97,6 +99,36 @@ namespace Tests.Facades
 			Assert.Equal(stamp, clicker.ValueNode.getText("completedTimestamp"));
 			Assert.Equal(0f, root.getNumber("StatisticsFacade/currentPlayer/mainMenu/points"));
 			Assert.Null(Facades<AchievementsFacade>.Instance.GetAchievementByKey("mainMenu.nothing"));
+		}
+
+		[Fact]
+		public void ClicksInTheBootedProgramCompleteTheAchievementAndItsRow()
+		{
+			DeepThoughtRoot root = FacadeTree.Boot();
+			for (int i = 0; i < 10; i++)
+			{
+				Input.SetMouseButton(0, true);
+				Host.Frame();
+				Input.SetMouseButton(0, false);
+				Host.Frame();
+			}
+			Assert.Equal(1f, root.getNumber("StatisticsFacade/currentPlayer/mainMenu/points"));
+			Assert.Equal("AchievementUI/achiunlocked", root.getText("GUILayoutFacade/root/Achievements/clicker/CompletedIcon/image"));
+		}
+
+		[Fact]
+		public void StatisticsAndAchievementsComeBackAfterAQuitWithoutASecondReward()
+		{
+			FacadeTree.Boot();
+			Facades<StatisticsFacade>.Instance.modifyStat("mainMenu", "clicks", 10f);
+			string stamp = Facades<AchievementsFacade>.Instance.GetAchievementByKey("mainMenu.clicker").ValueNode.getText("completedTimestamp");
+			Application.Quit();
+			Host.Reset();
+			DeepThoughtRoot root = FacadeTree.Boot();
+
+			Assert.Equal(10f, root.getNumber("StatisticsFacade/currentPlayer/mainMenu/clicks"));
+			Assert.Equal(1f, root.getNumber("StatisticsFacade/currentPlayer/mainMenu/points"));
+			Assert.Equal(stamp, Facades<AchievementsFacade>.Instance.GetAchievementByKey("mainMenu.clicker").ValueNode.getText("completedTimestamp"));
 		}
 	}
 

@@ -105,6 +105,13 @@ namespace Tests.Facades
 		}
 
 		[Fact]
+		public void RedeemedCodeGetsItsValidationResult()
+		{
+			account.RedeemCode("FREE-LEVELS");
+			Assert.Contains("Redeem Code validation result [0]", output.ToString());
+		}
+
+		[Fact]
 		public void FriendCallsHaveNoEmulationAndAnswerFail()
 		{
 			Probe probe = (Probe)Facades<DeepThoughtRoot>.Instance.add("<probe name=\"probe\"/>");

@@ -61,7 +61,12 @@ public class LEGOIDFacade : Neuron
 		GetToken request = new GetToken(config);
 		request.setListeners(eData =>
 		{
-			_username = eData.getChild("username", true).Text;
+			string username = eData.getChild("username", true).Text;
+			if (username != _username)
+			{
+				StateService.clearCache();
+			}
+			_username = username;
 			Reply(recipient, UserAccountFacade.USER_SIGNED_IN);
 		}, notSignedIn, null, notSignedIn);
 		request.execute();

@@ -58,11 +58,11 @@ namespace Tests.Facades
 			File.Delete(PlayerPrefs.filePath);
 		}
 
-		void Page(string method)
+		void Page(string method, string user = "bob")
 		{
 			using (HttpClient page = new HttpClient())
 			{
-				page.PostAsync(url, new FormUrlEncodedContent(new Dictionary<string, string> { { "method", method }, { "username", "bob" } })).Result.EnsureSuccessStatusCode();
+				page.PostAsync(url, new FormUrlEncodedContent(new Dictionary<string, string> { { "method", method }, { "username", user } })).Result.EnsureSuccessStatusCode();
 			}
 		}
 
@@ -127,6 +127,27 @@ namespace Tests.Facades
 			Until(() => probe.heard.Count > 1);
 			Assert.Equal(UserAccountFacade.LOAD_STATE_SUCCESS, probe.heard[1]);
 			Assert.Equal("true", probe.last.getText("savedata/settings/music"));
+		}
+
+		[Fact]
+		public void AnotherUserSignedInGetsTheirOwnState()
+		{
+			Page("signin", "alice");
+			SaveDataFacade.TITLE_SAVE_KEY = "pelrenor2012";
+			SaveDataFacade save = (SaveDataFacade)Facades<DeepThoughtRoot>.Instance.add("<SaveDataFacade name=\"SaveDataFacade\"><node name=\"targets\"><node name=\"probe\" value=\"/probe\"/></node></SaveDataFacade>");
+			save.Save("probe");
+			Facades<LEGOIDFacade>.Instance.CheckSignedIn(probe);
+			Until(() => probe.heard.Count > 0);
+			Facades<LEGOIDFacade>.Instance.SaveState(save, probe);
+			Until(() => probe.heard.Count > 1);
+
+			Page("signin");
+			Facades<LEGOIDFacade>.Instance.CheckSignedIn(probe);
+			Until(() => probe.heard.Count > 2);
+			Facades<LEGOIDFacade>.Instance.LoadState(save, probe);
+			Until(() => probe.heard.Count > 3);
+			Assert.Equal(UserAccountFacade.LOAD_STATE_SUCCESS, probe.heard[3]);
+			Assert.Null(probe.last.getChild("savedata").tryGetChild("probe"));
 		}
 
 		[Fact]

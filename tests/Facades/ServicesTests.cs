@@ -54,6 +54,13 @@ namespace Tests.Facades
 		}
 
 		[Fact]
+		public void TheProgramShipsScoreTiers()
+		{
+			FacadeTree.Boot();
+			Assert.Equal("10-24", Facades<TrackingFacade>.Instance.getScoreTier(12));
+		}
+
+		[Fact]
 		public void SoundsAndMusicHonourTheSwitchesAndMusicFades()
 		{
 			AudioFacade audio = Facades<AudioFacade>.Instance;

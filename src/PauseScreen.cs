@@ -10,7 +10,10 @@ public class PauseScreen : OptionsScreen
     {
         base.OnScreenActivated();
 
-        _timeScaleAtPause = Time.timeScale;
+        if (Facades<FlowFacade>.Instance.PreviousLocation != "popup")
+        {
+            _timeScaleAtPause = Time.timeScale;
+        }
         Time.timeScale = 0;
         keysEnabled = false;
 
@@ -22,7 +25,7 @@ public class PauseScreen : OptionsScreen
         base.OnScreenDeactivated();
 
         // Carry on the game doing what it was before pausing
-        if (Time.timeScale == 0)
+        if (Time.timeScale == 0 && Facades<FlowFacade>.Instance.CurrentLocation != "popup")
         {
             Time.timeScale = _timeScaleAtPause;
         }

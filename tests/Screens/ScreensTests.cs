@@ -267,6 +267,15 @@ namespace Tests.Screens
 			Click("link2", "Pause");
 			Assert.Contains("[open] http://localhost/terms", log.ToString());
 
+			Click("restartBtn", "Pause");
+			Assert.Equal("popup", Location);
+			Assert.Equal(0f, Time.timeScale);
+			Assert.Equal("Restart?", Find("title", "popup").guiText);
+			Assert.Equal("Are you sure you want to restart?", Find("message", "popup").guiText);
+			Click("noBtn", "popup");
+			Assert.Equal("Pause", Location);
+			Assert.False(Facades<GUILayoutFacade>.Instance.GetDock("popup").active);
+
 			Click("continueBtn", "Pause");
 			Assert.Equal("Game", Location);
 			Assert.Equal(1f, Time.timeScale);
@@ -275,14 +284,6 @@ namespace Tests.Screens
 			Assert.Equal("Game", Location);
 
 			Click("TopBar/pauseBtn", "Game");
-			Click("restartBtn", "Pause");
-			Assert.Equal("popup", Location);
-			Assert.Equal("Restart?", Find("title", "popup").guiText);
-			Assert.Equal("Are you sure you want to restart?", Find("message", "popup").guiText);
-			Click("noBtn", "popup");
-			Assert.Equal("Pause", Location);
-			Assert.False(Facades<GUILayoutFacade>.Instance.GetDock("popup").active);
-
 			Click("menuBtn", "Pause");
 			Assert.Equal("Quit?", Find("title", "popup").guiText);
 			Click("yesBtn", "popup");

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Linq;
 
 public class LevelBox : MonoBehaviour
 {
@@ -139,6 +140,7 @@ public class LevelBox : MonoBehaviour
 		}
 				
 		LevelLoader.Instance.levelToLoad = _levelNumber;
+		LevelLoader.Instance._level = LevelLoader._levelNumbers.First(level => level.Value == _levelNumber).Key;
 
 		ResultsScreen rs = Facades<GUILayoutFacade>.Instance.GetDock("Results").gameObject.GetComponent<ResultsScreen>();
 		Facades<FlowFacade>.Instance.FollowLink("Play");
@@ -156,8 +158,8 @@ public class LevelBox : MonoBehaviour
 		} 
 		set
 		{
-			_playButtonActive = value;
-			getChild("playLvlBtn").active = value && Facades<PlayerDataFacade>.Instance.IsLevelUnlocked(_levelNumber);
+			_playButtonActive = value && LevelLoader._levelNumbers.ContainsValue(_levelNumber);
+			getChild("playLvlBtn").active = _playButtonActive && Facades<PlayerDataFacade>.Instance.IsLevelUnlocked(_levelNumber);
 		} 
 	}
 }

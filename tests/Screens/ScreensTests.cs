@@ -165,7 +165,9 @@ namespace Tests.Screens
 			Host.Frames(40);
 			Assert.Equal(-0.35f * Screen.width, boxes.position.x, 0);
 			Assert.False(Find("LevelBoxes/box1/playLvlBtn", "MainMenu").active);
-			Assert.True(Find("LevelBoxes/box2/playLvlBtn", "MainMenu").active);
+			Assert.False(Find("LevelBoxes/box2/playLvlBtn", "MainMenu").active);
+			Press(KeyCode.Return);
+			Assert.Equal("MainMenu", Location);
 
 			Click("rightArrow", "MainMenu");
 			Host.Frames(40);
@@ -181,11 +183,12 @@ namespace Tests.Screens
 			Assert.Equal("MainMenu", Location);
 
 			Press(KeyCode.RightArrow);
-			Press(KeyCode.RightArrow);
 			Host.Frames(60);
-			Click("LevelBoxes/box2/playLvlBtn", "MainMenu");
+			LevelLoader.Instance._level = ELevel.NEW;
+			Click("LevelBoxes/box1/playLvlBtn", "MainMenu");
 			Assert.Equal("Loading", Location);
-			Assert.Equal(2, LevelLoader.Instance.levelToLoad);
+			Assert.Equal(1, LevelLoader.Instance.levelToLoad);
+			Assert.Equal(ELevel.CLASSIC, LevelLoader.Instance._level);
 			Assert.Null(Music);
 		}
 

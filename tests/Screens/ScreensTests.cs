@@ -165,7 +165,9 @@ namespace Tests.Screens
 			Host.Frames(40);
 			Assert.Equal(-0.35f * Screen.width, boxes.position.x, 0);
 			Assert.False(Find("LevelBoxes/box1/playLvlBtn", "MainMenu").active);
-			Assert.True(Find("LevelBoxes/box2/playLvlBtn", "MainMenu").active);
+			Assert.False(Find("LevelBoxes/box2/playLvlBtn", "MainMenu").active);
+			Press(KeyCode.Return);
+			Assert.Equal("MainMenu", Location);
 
 			Click("rightArrow", "MainMenu");
 			Host.Frames(40);
@@ -181,11 +183,12 @@ namespace Tests.Screens
 			Assert.Equal("MainMenu", Location);
 
 			Press(KeyCode.RightArrow);
-			Press(KeyCode.RightArrow);
 			Host.Frames(60);
-			Click("LevelBoxes/box2/playLvlBtn", "MainMenu");
+			LevelLoader.Instance._level = ELevel.NEW;
+			Click("LevelBoxes/box1/playLvlBtn", "MainMenu");
 			Assert.Equal("Loading", Location);
-			Assert.Equal(2, LevelLoader.Instance.levelToLoad);
+			Assert.Equal(1, LevelLoader.Instance.levelToLoad);
+			Assert.Equal(ELevel.CLASSIC, LevelLoader.Instance._level);
 			Assert.Null(Music);
 		}
 
@@ -267,6 +270,15 @@ namespace Tests.Screens
 			Click("link2", "Pause");
 			Assert.Contains("[open] http://localhost/terms", log.ToString());
 
+			Click("restartBtn", "Pause");
+			Assert.Equal("popup", Location);
+			Assert.Equal(0f, Time.timeScale);
+			Assert.Equal("Restart?", Find("title", "popup").guiText);
+			Assert.Equal("Are you sure you want to restart?", Find("message", "popup").guiText);
+			Click("noBtn", "popup");
+			Assert.Equal("Pause", Location);
+			Assert.False(Facades<GUILayoutFacade>.Instance.GetDock("popup").active);
+
 			Click("continueBtn", "Pause");
 			Assert.Equal("Game", Location);
 			Assert.Equal(1f, Time.timeScale);
@@ -275,14 +287,6 @@ namespace Tests.Screens
 			Assert.Equal("Game", Location);
 
 			Click("TopBar/pauseBtn", "Game");
-			Click("restartBtn", "Pause");
-			Assert.Equal("popup", Location);
-			Assert.Equal("Restart?", Find("title", "popup").guiText);
-			Assert.Equal("Are you sure you want to restart?", Find("message", "popup").guiText);
-			Click("noBtn", "popup");
-			Assert.Equal("Pause", Location);
-			Assert.False(Facades<GUILayoutFacade>.Instance.GetDock("popup").active);
-
 			Click("menuBtn", "Pause");
 			Assert.Equal("Quit?", Find("title", "popup").guiText);
 			Click("yesBtn", "popup");

@@ -341,6 +341,8 @@ public sealed partial class GUIObject : NeuronEx, IGUIObject
         set
         {
             _monoObject.SetActive(value);
+            if (value && !_initialised)
+                Refresh();
             RefreshImageAndTextVisibility();
             // propagate to child GUIObjects
             foreach (Transform child in _monoObject.transform)
@@ -454,7 +456,8 @@ public sealed partial class GUIObject : NeuronEx, IGUIObject
         _uiGroup = getParent() as IGUIObject;
         if (_monoObject == null)
         {
-            // Loaded from XML (GUILoader): the editor object is made here from the "bounds" child.
+            // Loaded from XML (GUILoader): the editor object is made here from the "bounds", "fontPack", "textid" and "image"
+            // children, and kept across level loads as screens are.
             _gameObject = new GameObject(getName());
             if (_uiGroup.gameObject != null)
                 _gameObject.transform.parent = _uiGroup.gameObject.transform;
@@ -466,7 +469,11 @@ public sealed partial class GUIObject : NeuronEx, IGUIObject
             _monoObject.yoffset = getNumber("bounds/yoffset");
             _monoObject.width = getNumber("bounds/width");
             _monoObject.height = getNumber("bounds/height");
+            if (getText("fontPack") != null)
+                _monoObject.fontPack = ((GameObject)Resources.Load(getText("fontPack"))).GetComponent<FontPack>();
             _monoObject._object = this;
+            TakeTextAndImage();
+            Object.DontDestroyOnLoad(_gameObject);
         }
 
         _bounds = new GUIRect(_monoObject);
@@ -487,6 +494,21 @@ public sealed partial class GUIObject : NeuronEx, IGUIObject
             _textData.OnChange("colour");
         if(HasImageData())
             _imageData.OnChange("colour");
+    }
+
+    /// <summary>
+    /// An object loaded from XML keeps its text and image (a Resources path) in its "textid" and "image" children.
+    /// </summary>
+    private void TakeTextAndImage()
+    {
+        _monoObject.textid = getText("textid") ?? string.Empty;
+        if (!string.IsNullOrEmpty(getText("image")))
+        {
+            _monoObject.image = Resources.Load(getText("image"), typeof(Texture)) as Texture;
+            SetImageAsset(_monoObject.image);
+        }
+        _monoObject.PollTextProperties();
+        _monoObject.PollImageProperties();
     }
 
     private void OnChangeVisibility(Neuron messageItem)
@@ -901,6 +923,8 @@ public sealed partial class GUIObject : NeuronEx, IGUIObject
     /// <param name="changePath">The path of the changed member.</param>
 	public override bool onChange(string changePath)
 	{
+        if (changePath == "textid.Text" || changePath == "image.Text")
+            TakeTextAndImage();
         if (!_initialised) return true;
         _screenBoundsDirty = true;
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Resources: loads Assets/Resources/<path>.xml|.txt as TextAsset and .prefab (plain XML) as a prefab; art without a file is a blank placeholder.
+// Stand-in for UnityEngine.Resources: loads Assets/Resources/<path>.xml|.txt as TextAsset and .prefab (plain XML) as a prefab; art without a file is a blank placeholder (a texture is 1x1).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -52,7 +52,7 @@ namespace UnityEngine
 			string key = path + ":" + systemTypeInstance.FullName;
 			if (!cache.TryGetValue(key, out asset))
 			{
-				asset = (Object)Activator.CreateInstance(systemTypeInstance.IsAbstract ? typeof(Texture2D) : systemTypeInstance, true);
+				asset = (Object)Activator.CreateInstance(systemTypeInstance.IsAbstract || systemTypeInstance == typeof(Texture) ? typeof(Texture2D) : systemTypeInstance, true);
 				asset.name = name;
 				cache[key] = asset;
 			}

@@ -4,13 +4,11 @@ using UnityEngine;
 
 namespace Tests.Gui
 {
-	// Stands in for DeepThoughtBehaviour's frame callbacks (its domain check keeps the real one from running here);
-	// OnGUI passes GUI events to the root, which sends the "guiEvent" that KeyboardShortcuts listen for.
+	// Ticks the small root that GuiWorld builds, as DeepThoughtBehaviour's Update and LateUpdate tick the booted root.
 	public class Ticker : MonoBehaviour
 	{
 		void Update() { Facades<DeepThoughtRoot>.Instance.Update(); }
 		void LateUpdate() { Facades<DeepThoughtRoot>.Instance.LateUpdate(); }
-		void OnGUI() { if (Event.current.type != EventType.Repaint) Facades<DeepThoughtRoot>.Instance.GUIEvent(); }
 	}
 
 	// Puts back what GuiWorld.Boot points elsewhere, so later test classes find Assets/Resources again.

@@ -292,6 +292,7 @@ namespace Tests.Screens
 			Assert.Equal(1f, Time.timeScale);
 			Assert.False(Facades<GUILayoutFacade>.Instance.GetDock("Pause").active);
 			Assert.False(Facades<GUILayoutFacade>.Instance.GetDock("popup").active);
+			Assert.False(Facades<GUILayoutFacade>.Instance.GetDock("Game").active);
 		}
 
 		[Fact]
@@ -395,21 +396,46 @@ namespace Tests.Screens
 		}
 
 		[Fact]
-		public void AchievementUIListsTheAchievementsAndUpdatesThem()
+		public void AchievementsOpenFromStatsWithANamedRowPerAchievementKeptAcrossALevelLoad()
 		{
-			Neuron dock = Facades<GUILayoutFacade>.Instance.GetDock("Achievements");
-			Neuron entry = dock.getChild("clicker");
-			Assert.IsType<GUIObject>(entry);
-			Assert.Equal("clicker", entry.getText("AchievementName/textid"));
-			Assert.False(((GUIObject)entry).active);
+			ToLevelSelect();
+			Click("levelsBtn", "LevelSelect");
+			Click("statsBtn", "MainMenu");
+			Click("achievementsBtn", "Stats");
+			Assert.Equal("Achievements", Location);
+			GUIObject progress = Find("clicker/AchievementProgress", "Achievements");
+			Assert.Equal("clicker", Find("clicker/AchievementName", "Achievements").textData.GetLocalisedText());
+			Assert.Equal("0%", progress.textData.GetLocalisedText());
 
+			Application.LoadLevel("level1");
 			Facades<StatisticsFacade>.Instance.modifyStat("mainMenu", "clicks", 5f);
 			Host.Frame();
-			Assert.Equal("50%", entry.getText("AchievementProgress/textid"));
+			Assert.Equal("50%", progress.textData.GetLocalisedText());
 			Facades<StatisticsFacade>.Instance.modifyStat("mainMenu", "clicks", 5f);
 			Host.Frame();
-			Assert.Equal("100%", entry.getText("AchievementProgress/textid"));
-			Assert.Equal("AchievementUI/achiunlocked", entry.getText("CompletedIcon/image"));
+			Assert.Equal("100%", progress.textData.GetLocalisedText());
+			Assert.True(progress.gameObject.transform.Find("text").GetComponent<Renderer>().enabled);
+			Assert.True(Find("clicker/CompletedIcon", "Achievements").HasImageData());
+		}
+
+		[Fact]
+		public void EscapeLeavesTheAchievementsListOnlyWhileItShows()
+		{
+			ToLevelSelect();
+			Click("levelsBtn", "LevelSelect");
+			Click("statsBtn", "MainMenu");
+			Press(KeyCode.Escape);
+			Assert.Equal("Stats", Location);
+			Click("achievementsBtn", "Stats");
+			Press(KeyCode.Escape);
+			Assert.Equal("Stats", Location);
+		}
+
+		[Fact]
+		public void LoadingSplashIsLaidOutWithAFiniteSize()
+		{
+			object bar = Object.FindObjectOfType(typeof(LoadingBarGUITexture));
+			Assert.Equal(100f, ((Rect)typeof(LoadingBarGUITexture).GetField("spashRect", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(bar)).height);
 		}
 
 		[Fact]

@@ -12,7 +12,6 @@ namespace UnityEngine
 			_extents = size * 0.5f;
 		}
 
-		public Vector3 center { get { return _center; } }
 		public Vector3 extents { get { return _extents; } }
 		public Vector3 size { get { return _extents * 2f; } }
 		public Vector3 min { get { return _center - _extents; } }

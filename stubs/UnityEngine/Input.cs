@@ -119,16 +119,6 @@ namespace UnityEngine
 			typed += text;
 		}
 
-		// Stand-in only: the fingers on the screen (bottom-left origin, like mousePosition); no arguments lifts them all.
-		public static void SetTouches(params (float x, float y, TouchPhase phase)[] fingers)
-		{
-			touches.Clear();
-			foreach ((float x, float y, TouchPhase phase) f in fingers)
-			{
-				touches.Add(new Touch { position = new Vector2(f.x, f.y), phase = f.phase });
-			}
-		}
-
 		// The GUI events of this frame: a key press or release each, then the repaint.
 		internal static List<Event> Events()
 		{

@@ -9,21 +9,9 @@ namespace UnityEngine
 		private Color[] _colors = new Color[0];
 		private int[] _triangles = new int[0];
 		public Bounds bounds { get; set; }
-		internal MeshFilter owner;
 
 		public Mesh()
 		{
-		}
-
-		internal Mesh(Mesh source)
-		{
-			name = source.name + " Instance";
-			_vertices = source.vertices;
-			_uv = source.uv;
-			_uv2 = source.uv2;
-			_colors = source.colors;
-			_triangles = source.triangles;
-			bounds = source.bounds;
 		}
 
 		private static T[] Copy<T>(T[] array)

@@ -7,20 +7,6 @@ namespace UnityEngine
 
 		public Mesh mesh
 		{
-			get
-			{
-				if (sharedMesh == null)
-				{
-					sharedMesh = new Mesh();
-					sharedMesh.owner = this;
-				}
-				else if (sharedMesh.owner != this)
-				{
-					sharedMesh = new Mesh(sharedMesh);
-					sharedMesh.owner = this;
-				}
-				return sharedMesh;
-			}
 			set
 			{
 				sharedMesh = value;

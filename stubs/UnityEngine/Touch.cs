@@ -3,7 +3,7 @@ namespace UnityEngine
 {
 	public struct Touch
 	{
-		public Vector2 position { get; internal set; }
-		public TouchPhase phase { get; internal set; }
+		public Vector2 position { get; }
+		public TouchPhase phase { get; }
 	}
 }

@@ -42,7 +42,7 @@ namespace Tests.Gui
 			Assert.Equal(60 - 480f, anchor.Find("image").position.x, 3);
 			Assert.Equal(45f, anchor.localRotation.eulerAngles.z, 3);
 			Assert.Equal(1.5f, anchor.localScale.x, 3);
-			Assert.Equal(Color.green, anchor.Find("image").GetComponent<MeshFilter>().mesh.colors[0]);
+			Assert.Equal(Color.green, anchor.Find("image").GetComponent<MeshFilter>().sharedMesh.colors[0]);
 
 			badge.OnStopAnimation();
 			Assert.False(badge.animating);

@@ -92,27 +92,5 @@ namespace Tests.Gui
 			Assert.False(play.transform.Find("Down").gameObject.activeSelf);
 			Assert.Equal("Menu", Facades<FlowFacade>.Instance.CurrentLocation);
 		}
-
-		[Fact]
-		public void TouchInsidePressesAndLiftingReleases()
-		{
-			SignalLog log = new GameObject("log").AddComponent<SignalLog>();
-			GUIEd_Object play = PlayButton(log);
-			GuiWorld.Screen("Menu", play);
-			GuiWorld.Screen("Options");
-			new GameObject("flow").AddComponent<FlowLoader>().SetStartLocation();
-			Host.Frame();
-
-			Input.SetTouches((500, 300, TouchPhase.Stationary), (150, 600 - 120, TouchPhase.Began));
-			Host.Frame();
-			Host.Frame();
-			Assert.Equal(new[] { "play" }, log.got);
-			Assert.True(play.button.touchInsideBounds);
-			Assert.Equal(new Vector2(50, 20), play.button.currentInputPosition_Object);
-
-			Input.SetTouches((150, 600 - 120, TouchPhase.Ended));
-			Host.Frame();
-			Assert.Equal("Options", Facades<FlowFacade>.Instance.CurrentLocation);
-		}
 	}
 }

@@ -27,7 +27,7 @@ namespace Tests.Gui
 
 			Transform anchor = a.transform.Find("image anchor");
 			Transform image = anchor.Find("image");
-			Mesh mesh = image.GetComponent<MeshFilter>().mesh;
+			Mesh mesh = image.GetComponent<MeshFilter>().sharedMesh;
 			Assert.Equal(new Vector3(10 - 480, 300 - 20, 95), image.position);
 			Assert.Equal(100f, mesh.vertices[3].x, 3);
 			Assert.Equal(-50f, mesh.vertices[3].y, 3);

@@ -47,7 +47,7 @@ namespace Tests.Gui
 			Assert.False(layout.screens[0].gameObject.activeSelf);
 			GUIEd_Object title = options.GetGUIObject("title");
 			Assert.Same(options._object, title._object.getParent());
-			Assert.Equal(8, title.transform.Find("text").GetComponent<MeshFilter>().mesh.vertices.Length);
+			Assert.Equal(8, title.transform.Find("text").GetComponent<MeshFilter>().sharedMesh.vertices.Length);
 			Assert.NotNull(GameObject.Find("GUIEd_ExternalUpdater"));
 		}
 	}

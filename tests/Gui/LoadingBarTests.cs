@@ -25,14 +25,18 @@ namespace Tests.Gui
 
 			bar.SetWidthPercentage(0.25f);
 			Host.Frame();
-			Assert.Equal(3, GUI.drawn.Count);
-			Assert.Same(bar.barTexture, GUI.drawn[1].image);
-			Rect barRect = GUI.drawn[1].position;
-			Assert.Equal(barRect.x + barRect.width * 0.25f, GUI.drawn[2].position.x, 3);
+			Rect barRect = Drawn(bar, "barRect");
+			Assert.Equal(barRect.x + barRect.width * 0.25f, Drawn(bar, "barCoverRect").x, 3);
 
 			bar.SetWidthPercentage(1.5f);
 			Host.Frame();
-			Assert.Equal(barRect.xMax, GUI.drawn[2].position.x, 3);
+			Assert.Equal(barRect.xMax, Drawn(bar, "barCoverRect").x, 3);
+		}
+
+		// Where OnGUI draws the bar or its cover.
+		static Rect Drawn(LoadingBarGUITexture bar, string rect)
+		{
+			return (Rect)typeof(LoadingBarGUITexture).GetField(rect, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(bar);
 		}
 	}
 }

@@ -32,7 +32,7 @@ namespace Tests.Gui
 			Assert.InRange((c.GetCharacterPosition(0).x + c.GetCharacterPosition(1).x + c.GetCharacterWidth(1)) / 2f, 99.5f, 100.5f);
 			Assert.True(r.GetCharacterPosition(0).y > c.GetCharacterPosition(0).y && c.GetCharacterPosition(0).y > w.GetCharacterPosition(0).y);
 			Assert.InRange(fit.transform.Find("text").localScale.x, 0.25f, 0.3f);
-			Assert.Equal(8, missing.transform.Find("text").GetComponent<MeshFilter>().mesh.vertices.Length);
+			Assert.Equal(8, missing.transform.Find("text").GetComponent<MeshFilter>().sharedMesh.vertices.Length);
 		}
 	}
 }

@@ -12,7 +12,7 @@ namespace Tests.Gui
 
 		static Mesh TextMesh(GUIEd_Object o)
 		{
-			return o.transform.Find("text").GetComponent<MeshFilter>().mesh;
+			return o.transform.Find("text").GetComponent<MeshFilter>().sharedMesh;
 		}
 
 		[Fact]

@@ -55,7 +55,7 @@ namespace Tests.Gui
 			field.BeginEntry();
 			Type("AB", KeyCode.A);
 			Assert.Equal("AB", field.Text);
-			Assert.Equal(8, label.transform.Find("text").GetComponent<MeshFilter>().mesh.vertices.Length);
+			Assert.Equal(8, label.transform.Find("text").GetComponent<MeshFilter>().sharedMesh.vertices.Length);
 			float end = CaratX();
 			Assert.True(end > 110, "carat at " + end);
 

@@ -409,10 +409,10 @@ namespace Tests.Screens
 			Assert.Equal("Achievements", Location);
 			GUIObject progress = Find("clicker/AchievementProgress", "Achievements");
 			Assert.Equal("clicker", Find("clicker/AchievementName", "Achievements").textData.GetLocalisedText());
-			Assert.Equal("0%", progress.textData.GetLocalisedText());
+			Assert.Equal("30%", progress.textData.GetLocalisedText()); // the three clicks that got here
 
 			Application.LoadLevel("level1");
-			Facades<StatisticsFacade>.Instance.modifyStat("mainMenu", "clicks", 5f);
+			Facades<StatisticsFacade>.Instance.modifyStat("mainMenu", "clicks", 2f);
 			Host.Frame();
 			Assert.Equal("50%", progress.textData.GetLocalisedText());
 			Facades<StatisticsFacade>.Instance.modifyStat("mainMenu", "clicks", 5f);

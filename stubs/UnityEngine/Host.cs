@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -143,12 +144,12 @@ namespace UnityEngine
 			}
 		}
 
-		// Enabled, living behaviours on active scene objects, checked again as each one's turn comes.
+		// Enabled, living behaviours on active scene objects, the latest made first, checked again as each one's turn comes.
 		static IEnumerable<MonoBehaviour> Behaviours()
 		{
-			foreach (GameObject g in GameObject.scene.ToArray())
+			foreach (GameObject g in Enumerable.Reverse(GameObject.scene.ToArray()))
 			{
-				foreach (Component c in g.components.ToArray())
+				foreach (Component c in Enumerable.Reverse(g.components.ToArray()))
 				{
 					MonoBehaviour b = c as MonoBehaviour;
 					if (b != null && !b.destroyed && b.enabled && g.activeInHierarchy)

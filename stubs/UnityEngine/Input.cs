@@ -6,12 +6,13 @@ namespace UnityEngine
 {
 	public static class Input
 	{
-		// Unity's default input axes: negative keys, positive keys.
+		// Unity's default input axes: negative keys, positive keys. The project's own input settings are not in the checkout;
+		// "Jump" takes UpArrow and W (the keys the game reads as "up"), since Space is the game's attack key.
 		static readonly Dictionary<string, (KeyCode[], KeyCode[])> axes = new Dictionary<string, (KeyCode[], KeyCode[])>
 		{
 			{ "Horizontal", (new[] { KeyCode.LeftArrow, KeyCode.A }, new[] { KeyCode.RightArrow, KeyCode.D }) },
 			{ "Vertical", (new[] { KeyCode.DownArrow, KeyCode.S }, new[] { KeyCode.UpArrow, KeyCode.W }) },
-			{ "Jump", (new KeyCode[0], new[] { KeyCode.Space }) },
+			{ "Jump", (new KeyCode[0], new[] { KeyCode.UpArrow, KeyCode.W }) },
 			{ "Submit", (new KeyCode[0], new[] { KeyCode.Return, KeyCode.KeypadEnter, KeyCode.Space }) },
 			{ "Cancel", (new KeyCode[0], new[] { KeyCode.Escape }) },
 			{ "Fire1", (new KeyCode[0], new[] { KeyCode.LeftControl, KeyCode.Mouse0 }) }

@@ -49,7 +49,7 @@ namespace Tests.Game
 			{
 				Host.Frame();
 			}
-			Hold(KeyCode.Space, 2);
+			Hold(KeyCode.UpArrow, 2);
 			Host.Frames(40);
 			Assert.True(enemy.died);
 			Assert.Equal(4, player.hitPoints);

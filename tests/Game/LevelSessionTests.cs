@@ -41,8 +41,12 @@ namespace Tests.Game
 			Player();
 			Assert.Equal(EState.TUTORIAL, level.state);
 			Hold(KeyCode.RightArrow, 5);
+			Hold(KeyCode.UpArrow, 2);
+			Host.Frames(60);
+			Assert.True(GUIObject.Find("help/help3", "Game").active);
 			Assert.Equal(EState.TUTORIAL, level.state);
 			Hold(KeyCode.Space, 2);
+			Assert.Equal(CharacterStateMachine.EState.IDLE, State(level.player));
 			Assert.Equal(EState.GAME, level.state);
 			Assert.Equal(120, level.timeRemaining, 0);
 			Assert.Equal("true", PlayerPrefs.GetString("hasShownTutorial"));

@@ -26,12 +26,11 @@ namespace Tests.Game
 			Assert.InRange(body.position.x - start.x, 3.5f, 4.1f);
 			Assert.Equal(start.y, body.position.y, 1);
 
-			// Jump (Space, which also attacks and so fires a projectile), then a second jump in the fall.
-			Input.SetKey(KeyCode.Space, true);
+			// Jump, then a second jump in the fall.
+			Input.SetKey(KeyCode.UpArrow, true);
 			Host.Frames(2);
 			Assert.Equal(EState.JUMP, State(player));
-			Assert.NotNull(GameObject.Find("Projectile_Player(Clone)"));
-			Input.SetKey(KeyCode.Space, false);
+			Input.SetKey(KeyCode.UpArrow, false);
 			float apex = 0;
 			while (State(player) == EState.JUMP)
 			{
@@ -40,10 +39,10 @@ namespace Tests.Game
 			}
 			Assert.InRange(apex, 3f, 4.2f);
 			Assert.Equal(EState.FALL, State(player));
-			Hold(KeyCode.Space, 2);
+			Hold(KeyCode.UpArrow, 2);
 			Assert.True(player.hasDoubleJumped);
 			Assert.Equal(EState.JUMP, State(player));
-			Hold(KeyCode.Space, 1);
+			Hold(KeyCode.UpArrow, 1);
 			Host.Frames(80);
 			Assert.Equal(EState.IDLE, State(player));
 

@@ -92,8 +92,8 @@ namespace Tests.Screens
 		// The level's scene would hold its LevelController; the HUD and results read it.
 		static LevelController PlaceLevelController()
 		{
-			GameObject level = new GameObject("LevelController");
-			LevelController controller = level.AddComponent<LevelController>();
+			GameObject level = ResourceLoader.Instantiate("LevelControllers/LevelController_1");
+			LevelController controller = level.GetComponent<LevelController>();
 			controller.enabled = false;
 			Object.DontDestroyOnLoad(level);
 			return controller;
@@ -161,6 +161,7 @@ namespace Tests.Screens
 			Assert.True(Find("LevelBoxes/box1/playLvlBtn", "MainMenu").active);
 
 			Transform boxes = Find("LevelBoxes", "MainMenu").gameObject.transform;
+			Host.Frame();
 			Press(KeyCode.RightArrow);
 			Host.Frames(40);
 			Assert.Equal(-0.35f * Screen.width, boxes.position.x, 0);
@@ -252,7 +253,10 @@ namespace Tests.Screens
 		[Fact]
 		public void PauseContinuesTogglesSoundAndConfirmsRestartAndQuit()
 		{
-			ToGame();
+			LevelController level = ToGame();
+			level.enabled = true;
+			Host.Frame();
+			level.state = LevelController.EState.GAME;
 			Click("TopBar/pauseBtn", "Game");
 			Assert.Equal("Pause", Location);
 			Assert.Equal(0f, Time.timeScale);
@@ -271,6 +275,7 @@ namespace Tests.Screens
 			Assert.Equal("Game", Location);
 			Assert.Equal(1f, Time.timeScale);
 			Click("TopBar/pauseBtn", "Game");
+			Host.Frame();
 			Press(KeyCode.Escape);
 			Assert.Equal("Game", Location);
 

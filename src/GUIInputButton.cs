@@ -4,7 +4,8 @@
  * screen bounds and fires Over, Leave, Press, Held and Release. Held fires every tick of a press
  * while the pointer is inside, or anywhere when the element has dragOnHeld; with leaveOnDrag,
  * dragging a press out fires Leave and drops the press. Nothing fires while the element is
- * inactive, has been told "noninteractive", or the GUILayoutFacade is not interactive.
+ * inactive, its editor object's GameObject is inactive in the hierarchy, it has been told
+ * "noninteractive", or the GUILayoutFacade is not interactive.
  */
 using UnityEngine;
 using DeepThought;
@@ -84,7 +85,7 @@ public class GUIInputButton : NeuronEx
 		bool inside = bounds.Contains(_inputPosition);
 		_touchInsideBounds = down && inside;
 
-		if (!_guiObject.active || !_interactive || !Facades<GUILayoutFacade>.Instance.interactive)
+		if (!_guiObject.active || !_editorObject.gameObject.activeInHierarchy || !_interactive || !Facades<GUILayoutFacade>.Instance.interactive)
 		{
 			_over = false;
 			_pressed = false;

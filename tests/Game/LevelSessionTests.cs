@@ -33,6 +33,7 @@ namespace Tests.Game
 			Hold(KeyCode.Space, 45);
 			Assert.Equal(EState.INTRO, level.state);
 			Host.Frames(55);
+			Click("instructions/okBtn", "Game");
 			Assert.Equal(EState.INSTRUCTIONS, level.state);
 			Host.Frames(100);
 			Assert.Equal(0, Time.timeScale);

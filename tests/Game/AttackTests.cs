@@ -42,8 +42,7 @@ namespace Tests.Game
 
 			Character sensei = player.TransformToType(EElement.SENSEI);
 			Host.Frames(300);
-			SenseiAura aura = Object.FindObjectOfType<SenseiAura>();
-			Assert.Equal(sensei.container.position + Vector3.up, aura.transform.position);
+			Assert.Equal(sensei.container.position + Vector3.up, Object.FindObjectOfType<Follower>().transform.position);
 			enemy = SpawnEnemy(level);
 			for (int i = 0; i < 300 && !enemy.died; i++)
 			{

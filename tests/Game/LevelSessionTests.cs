@@ -52,6 +52,21 @@ namespace Tests.Game
 			Assert.Equal(120, level.timeRemaining, 0);
 			Assert.Equal("true", PlayerPrefs.GetString("hasShownTutorial"));
 
+			// The sensei by cheat: 20 s later it ends and its aura goes with it.
+			Input.SetKey(KeyCode.Alpha4, true);
+			Input.SetKey(KeyCode.Alpha2, true);
+			Hold(KeyCode.S, 1);
+			Input.SetKey(KeyCode.Alpha4, false);
+			Input.SetKey(KeyCode.Alpha2, false);
+			Host.Frames(5);
+			Assert.NotNull(GameObject.Find("Sensei Aura(Clone)"));
+			for (int i = 0; i < 2000 && GameObject.Find("Character_SENSEI(Clone)"); i++)
+			{
+				Host.Frame();
+			}
+			Host.Frames(100);
+			Assert.Null(GameObject.Find("Sensei Aura(Clone)"));
+
 			for (int i = 0; i < 6000 && level.state != EState.ENDED; i++)
 			{
 				Host.Frame();

@@ -447,7 +447,8 @@ public class LevelController : MonoBehaviour {
 		if (Facades<TrackingFacade>.Instance != null) Facades<TrackingFacade>.Instance.setMetricData("stage", LevelLoader.Instance.loadedLevelNumber.ToString());
 		if (Facades<TrackingFacade>.Instance != null) Facades<TrackingFacade>.Instance.LogCustomMetric("stage" + LevelLoader.Instance.loadedLevelNumber + "End");
 		
-		CancelInvoke(); // cancels element spawn
+		CancelInvoke();
+		elementSpawnersEnabled = false; // stops element spawn
 		
 		foreach (Character character in transform.GetComponentsInChildren<Character>())
 			character.CancelInvoke();

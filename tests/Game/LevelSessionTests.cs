@@ -79,6 +79,10 @@ namespace Tests.Game
 			Assert.Equal("Game", Facades<FlowFacade>.Instance.CurrentLocation);
 			Host.Frames(20);
 			Assert.Equal("Results", Facades<FlowFacade>.Instance.CurrentLocation);
+			ElementSpawner bandanas = level.GetComponentInChildren<ElementSpawner>();
+			GameObject bandana = bandanas.lastObjectSpawned;
+			Host.Frames(1700);
+			Assert.Same(bandana, bandanas.lastObjectSpawned);
 			Assert.DoesNotContain("[error]", log.ToString());
 		}
 

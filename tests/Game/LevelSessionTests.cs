@@ -33,6 +33,7 @@ namespace Tests.Game
 			Hold(KeyCode.Space, 45);
 			Assert.Equal(EState.INTRO, level.state);
 			Host.Frames(55);
+			Click("instructions/okBtn", "Game");
 			Assert.Equal(EState.INSTRUCTIONS, level.state);
 			Host.Frames(100);
 			Assert.Equal(0, Time.timeScale);
@@ -41,11 +42,30 @@ namespace Tests.Game
 			Player();
 			Assert.Equal(EState.TUTORIAL, level.state);
 			Hold(KeyCode.RightArrow, 5);
+			Hold(KeyCode.UpArrow, 2);
+			Host.Frames(60);
+			Assert.True(GUIObject.Find("help/help3", "Game").active);
 			Assert.Equal(EState.TUTORIAL, level.state);
 			Hold(KeyCode.Space, 2);
+			Assert.Equal(CharacterStateMachine.EState.IDLE, State(level.player));
 			Assert.Equal(EState.GAME, level.state);
 			Assert.Equal(120, level.timeRemaining, 0);
 			Assert.Equal("true", PlayerPrefs.GetString("hasShownTutorial"));
+
+			// The sensei by cheat: 20 s later it ends and its aura goes with it.
+			Input.SetKey(KeyCode.Alpha4, true);
+			Input.SetKey(KeyCode.Alpha2, true);
+			Hold(KeyCode.S, 1);
+			Input.SetKey(KeyCode.Alpha4, false);
+			Input.SetKey(KeyCode.Alpha2, false);
+			Host.Frames(5);
+			Assert.NotNull(GameObject.Find("Sensei Aura(Clone)"));
+			for (int i = 0; i < 2000 && GameObject.Find("Character_SENSEI(Clone)"); i++)
+			{
+				Host.Frame();
+			}
+			Host.Frames(100);
+			Assert.Null(GameObject.Find("Sensei Aura(Clone)"));
 
 			for (int i = 0; i < 6000 && level.state != EState.ENDED; i++)
 			{
@@ -59,6 +79,10 @@ namespace Tests.Game
 			Assert.Equal("Game", Facades<FlowFacade>.Instance.CurrentLocation);
 			Host.Frames(20);
 			Assert.Equal("Results", Facades<FlowFacade>.Instance.CurrentLocation);
+			ElementSpawner bandanas = level.GetComponentInChildren<ElementSpawner>();
+			GameObject bandana = bandanas.lastObjectSpawned;
+			Host.Frames(1700);
+			Assert.Same(bandana, bandanas.lastObjectSpawned);
 			Assert.DoesNotContain("[error]", log.ToString());
 		}
 

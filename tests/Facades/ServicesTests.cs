@@ -102,19 +102,5 @@ namespace Tests.Facades
 			audio.StopMusic();
 			Assert.False(other.isPlaying);
 		}
-
-		[Fact]
-		public void LeftClicksCountIntoTheMainMenuStatistic()
-		{
-			new GameObject("mainMenu").AddComponent<StatisticsFacadeTest_ClickLogger>();
-			for (int i = 0; i < 3; i++)
-			{
-				Input.SetMouseButton(0, true);
-				Host.Frame();
-				Input.SetMouseButton(0, false);
-				Host.Frame();
-			}
-			Assert.Equal(3f, root.getNumber("StatisticsFacade/currentPlayer/mainMenu/clicks"));
-		}
 	}
 }

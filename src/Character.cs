@@ -517,10 +517,10 @@ public class Character : MonoBehaviour {
 				HUD.SetLives((int)hitPoints);
 			}
 			LevelController.Instance.ShakeScreen(1);
+			LevelController.Instance.elementSpawnersEnabled = true;
 			if (hitPoints <= 0) {
 				die(DeathType.FELL, Vector3.zero);
 			}
-			LevelController.Instance.elementSpawnersEnabled = true;
 			Invoke("FellOffLevelRespawn", 2);
 		} else {
 			die(DeathType.FELL);

@@ -114,5 +114,26 @@ namespace Tests.Game
 			Assert.Equal("Results", Facades<FlowFacade>.Instance.CurrentLocation);
 			Assert.DoesNotContain("[error]", log.ToString());
 		}
+
+		[Fact]
+		public void TheLastLifeLostToAFallEndsTheLevelAndNoElementSpawnsAfter()
+		{
+			typeof(LevelController).GetField("showInstructions", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+			LevelController level = Booted(1);
+			PlayerPrefs.SetString("hasShownTutorial", "true");
+			for (int i = 0; i < 1000 && level.state != EState.GAME; i++)
+			{
+				Host.Frame();
+			}
+			Player().hitPoints = 1;
+			UnityEngine.Object.Destroy(GameObject.Find("Ground"));
+			for (int i = 0; i < 500 && level.state != EState.ENDED; i++)
+			{
+				Host.Frame();
+			}
+			Assert.Equal(EState.ENDED, level.state);
+			Assert.False(level.GetComponentInChildren<ElementSpawner>().enabled);
+			Assert.DoesNotContain("[error]", log.ToString());
+		}
 	}
 }

@@ -96,16 +96,10 @@ namespace Tests.Game
 			prefs = PlayerPrefs.filePath;
 			PlayerPrefs.filePath = Path.Combine(Path.GetTempPath(), "play-" + Guid.NewGuid() + ".json");
 			Host.Reset();
-			foreach (string f in new[] { "_isLoadFinished", "assetsLoaded", "totalAssetsToLoad" })
-			{
-				typeof(DeepThoughtBehaviour).GetField(f, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, f[0] == '_' ? (object)false : 0);
-			}
-			typeof(LoadingBarGUITexture).GetField("shownAlready", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 			Time.timeScale = 1f;
 			stdout = Console.Out;
 			Console.SetOut(log = new StringWriter());
-			UnityEngine.Object.Instantiate(Resources.Load("DeepThought"));
-			Host.Frames(60);
+			Tests.Facades.FacadeTree.Boot();
 			Hold(KeyCode.Return, 1);
 			Click("playBtn" + (n == 1 ? 1 : 2), "LevelSelect");
 			// The stand-in's scenes are empty: once the load is asked for, the scene's objects are placed to come with it

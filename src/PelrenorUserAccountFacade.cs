@@ -117,6 +117,7 @@ public class PelrenorUserAccountFacade : Neuron
 	private void OnPostLoad()
 	{
 		Debug.Log ("Pelrenor UA: OnPostLoad");
+		Facades<AchievementsFacade>.Instance.AddSaveData(Facades<AchievementsFacade>.Instance.getCurrentPlayerAchievementsAsString());
 	}
 	
 	private void HandleLoadSuccess(Neuron server_data)

@@ -19,7 +19,10 @@ public class StatisticsFacade : Neuron
 		{
 			definitionsNode.getChildren(definitions);
 		}
-		new PlayerStatistics(getChild("currentPlayer", true), definitions);
+		foreach (Statistic statistic in new PlayerStatistics(getChild("currentPlayer", true), definitions).playerStatistics)
+		{
+			statistic.valueNueron.Number = 0;
+		}
 	}
 
 	/// <summary>

@@ -117,7 +117,7 @@ namespace Tests.Facades
 		}
 
 		[Fact]
-		public void StatisticsAndAchievementsComeBackAfterAQuitWithoutASecondReward()
+		public void StatisticsAndAchievementsComeBackAfterAQuitWithTheirRowAndWithoutASecondReward()
 		{
 			FacadeTree.Boot();
 			Facades<StatisticsFacade>.Instance.modifyStat("mainMenu", "clicks", 10f);
@@ -129,6 +129,8 @@ namespace Tests.Facades
 			Assert.Equal(10f, root.getNumber("StatisticsFacade/currentPlayer/mainMenu/clicks"));
 			Assert.Equal(1f, root.getNumber("StatisticsFacade/currentPlayer/mainMenu/points"));
 			Assert.Equal(stamp, Facades<AchievementsFacade>.Instance.GetAchievementByKey("mainMenu.clicker").ValueNode.getText("completedTimestamp"));
+			Assert.Equal("100%", root.getText("GUILayoutFacade/root/Achievements/clicker/AchievementProgress/textid"));
+			Assert.Equal("AchievementUI/achiunlocked", root.getText("GUILayoutFacade/root/Achievements/clicker/CompletedIcon/image"));
 		}
 	}
 

@@ -86,6 +86,21 @@ namespace Tests.Facades
 			FacadeTree.Boot();
 			Assert.False(Facades<AudioFacade>.Instance.sfxEnabled);
 		}
+
+		[Fact]
+		public void AQuitBeforeAnyStatisticChangesLeavesASaveTheNextStartLoadsWhole()
+		{
+			FacadeTree.Boot();
+			Application.Quit();
+			Host.Reset();
+			StringWriter log = new StringWriter();
+			TextWriter stdout = Console.Out;
+			Console.SetOut(log);
+			FacadeTree.Boot();
+			Console.SetOut(stdout);
+			Assert.DoesNotContain("[error]", log.ToString());
+			Assert.Contains("Pelrenor UA: OnPostLoad", log.ToString());
+		}
 	}
 
 	public class Overridable : Neuron, IOverridable

@@ -190,7 +190,7 @@ public class Projectile : MonoBehaviour {
         Vector3 knockback = Vector3.zero;
         // A 50% roll, or the projectile's own character being a gold turtle, switches the
         // knockbackEffect field to BLAST. That setting stays for later hits from this projectile.
-        if (Random.value < 0.5f || this.character.type == EElement.TURTLE_GOLD)
+        if (Random.value < 0.5f || this.character && this.character.type == EElement.TURTLE_GOLD)
         {
             knockbackEffect = EKnockbackEffect.BLAST;
         }

@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using static Tests.Game.Play;
@@ -51,6 +52,31 @@ namespace Tests.Game
 			Assert.True(enemy.died);
 			Assert.True(enemy.container.position.x - sensei.container.position.x > 1);
 			Assert.Equal(2, level.numEnemiesKilled);
+		}
+
+		[Fact]
+		public void AShotFiredAsThePlayerIsKilledStillKillsAnEnemyWithoutAnError()
+		{
+			typeof(LevelController).GetField("showInstructions", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+			LevelController level = Booted(1);
+			PlayerPrefs.SetString("hasShownTutorial", "true");
+			for (int i = 0; i < 1000 && level.state != LevelController.EState.GAME; i++)
+			{
+				Host.Frame();
+			}
+			Character player = Player();
+			Character enemy = SpawnEnemy(level);
+			while (enemy.container.position.x - player.container.position.x > 4)
+			{
+				Host.Frame();
+			}
+			Hold(KeyCode.Space, 3);
+			player.hitPoints = 1;
+			player.hit(1);
+			Host.Frames(100);
+			End();
+			Assert.True(enemy.died);
+			Assert.DoesNotContain("[error]", log.ToString());
 		}
 	}
 }

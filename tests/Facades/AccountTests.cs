@@ -10,6 +10,7 @@ namespace Tests.Facades
 	{
 		const string Accounts = "<node name=\"config\" webLanguage=\"EN_UK\"/><GUILayoutFacade name=\"GUILayoutFacade\" debugMaterial=\"\"><node name=\"fonts\"/><node name=\"root\"/></GUILayoutFacade>"
 			+ "<AudioFacade name=\"AudioFacade\"/>" + FacadeTree.Tracking + FacadeTree.LevelData + FacadeTree.PlayerData
+			+ FacadeTree.Statistics + "<AchievementsFacade name=\"AchievementsFacade\"/>"
 			+ "<SaveDataFacade name=\"SaveDataFacade\"><node name=\"targets\"><node name=\"playerStats\" value=\"/PlayerDataFacade/playerStats\"/></node>"
 			+ "<node name=\"loadAllCallback\" value=\"/PelrenorUserAccountFacade\"/></SaveDataFacade>"
 			+ "<PelrenorUserAccountFacade name=\"PelrenorUserAccountFacade\" saveData=\"/SaveDataFacade\"/>"

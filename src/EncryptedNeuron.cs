@@ -42,8 +42,8 @@ public class EncryptedNeuron : Neuron {
 		else if (messageItem.getName() == "getData")
 		{
 			// Answers by merging into the result node a data child whose value is the decrypted
-			// text.
-			resultItem.merge("<Neuron><Neuron name=\"data\" value=\"" + decryptStringFromBytes_AES(encrypted,rijndael.Key,rijndael.IV) + "\" /></Neuron>");
+			// text, escaped so that markup in it stays text.
+			resultItem.merge("<Neuron><Neuron name=\"data\" value=\"" + System.Security.SecurityElement.Escape(decryptStringFromBytes_AES(encrypted,rijndael.Key,rijndael.IV)) + "\" /></Neuron>");
 		}
 		
 	}
@@ -60,11 +60,12 @@ public class EncryptedNeuron : Neuron {
 	
 	/// <summary>
 	/// Encrypts with the given key and IV using the RijndaelManaged defaults, CBC mode and PKCS7
-	/// padding. Null or empty text, key or IV throws ArgumentNullException.
+	/// padding. Empty text gives one padded block. Null text, or a null or empty key or IV, throws
+	/// ArgumentNullException.
 	/// </summary>
 	static byte[] encryptStringToBytes_AES(string plainText, byte[] Key, byte[] IV)
     {
-        if (plainText == null || plainText.Length <= 0)
+        if (plainText == null)
         {
 			throw new ArgumentNullException("plainText");
 		}

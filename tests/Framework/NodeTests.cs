@@ -60,5 +60,19 @@ namespace Tests.Framework
 			Assert.Equal("new words", changed);
 			Assert.Equal("third", secret.getData());
 		}
+
+		[Fact]
+		public void EncryptedNeuronStartsEmptyAndAnswersMarkupAsText()
+		{
+			Neuron root = Fw.Root("<EncryptedNeuron name=\"secret\"/>");
+			EncryptedNeuron secret = (EncryptedNeuron)root.getChild("secret");
+			string empty = secret.getData();
+
+			secret.setData("a \"b\" <c/> & 'd'");
+			Neuron answer = secret.message("<node name=\"getData\"/>");
+
+			Assert.Equal("", empty);
+			Assert.Equal("a \"b\" <c/> & 'd'", answer.getText("data"));
+		}
 	}
 }

@@ -40,11 +40,11 @@ public abstract class StateMachine
 	public void setState(Enum state)
 	{
 		// we are already in this state, no changes necessary
-		if(state.ToString() == currentStateId.ToString())
+		if(state.Equals(currentStateId))
 			return;
 	
-		// The early return above compares ids by name, so values of different enum types with the
-		// same name count as equal; a fresh machine asked for any INACTIVE value stays as it is.
+		// The early return above compares enum type and value, so a registered INACTIVE state is
+		// still entered from the shared inactive state.
 		currentState.end();
 		// The id must be registered, or the lookup throws.
 		currentState = states[state];

@@ -12,6 +12,32 @@ namespace Tests.Game
 			Host.Reset();
 		}
 
+		enum Lamp { INACTIVE, ON }
+
+		class LampMachine : StateMachine
+		{
+			public string log = "";
+
+			public LampMachine()
+			{
+				addState(Lamp.INACTIVE, () => log += "dark,", null, () => log += "/dark,");
+				addState(Lamp.ON, () => log += "on,", null, null);
+			}
+		}
+
+		[Fact]
+		public void AFreshMachineEntersARegisteredStateNamedInactive()
+		{
+			LampMachine lamp = new LampMachine();
+
+			lamp.setState(Lamp.INACTIVE);
+			lamp.setState(Lamp.INACTIVE);
+			lamp.setState(Lamp.ON);
+
+			Assert.Equal("dark,/dark,on,", lamp.log);
+			Assert.Equal(Lamp.ON, lamp.currentStateId);
+		}
+
 		[Fact]
 		public void PlayerRunsJumpsDoubleJumpsClimbsWallsAndLadders()
 		{

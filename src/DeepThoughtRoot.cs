@@ -22,9 +22,7 @@ public sealed class DeepThoughtRoot : NeuronEx
     private Neuron lateTickRelayList;
     private Neuron enabledNeuron;
     /// <summary>
-    /// One list serves both tick and late tick. It is refilled whenever its count differs from the
-    /// child count of the list being sent, so when the two lists differ in size it is rebuilt on
-    /// every call.
+    /// One list serves both tick and late tick; it is refilled on every call.
     /// </summary>
     private List<Neuron> _relays = new List<Neuron>();
     private bool initialised;
@@ -99,14 +97,11 @@ public sealed class DeepThoughtRoot : NeuronEx
             return;
         }
 
-        // The list is refreshed only when the child count changes; a relay swapped for another
-        // keeps the count and leaves the cached list as it was.
-        if (_relays.Count != relayRoot.numChildren)
-        {
-            _relays.Clear();
+        // The list is refilled from the list being sent on every call, so tick relays never stand
+        // in for lateTick ones and a relay swapped for another is seen at once.
+        _relays.Clear();
 
-            relayRoot.getChildren(DeepThoughtRoot.RELAY_STRING, _relays);
-        }
+        relayRoot.getChildren(DeepThoughtRoot.RELAY_STRING, _relays);
 
         for (int i = 0; i < _relays.Count; ++i)
         {

@@ -37,7 +37,8 @@ public class Sequence : Synapse
 			}
 		}
 		
-		// reset
+		// reset; a run still going stops first, so its relay is killed
+		Terminate();
 		_currentSynapse = -1;
 		_timer = null;
 		_active = true;

@@ -44,6 +44,20 @@ namespace Tests.Framework
 		}
 
 		[Fact]
+		public void TickAndLateTickListsOfOneSizeEachReachTheirOwnNodes()
+		{
+			DeepThoughtRoot root = Fw.Root("<recorder name=\"early\" relay=\"tick\"/><recorder name=\"late\" relay=\"lateTick\"/>");
+			Recorder early = (Recorder)root.getChild("early");
+			Recorder late = (Recorder)root.getChild("late");
+
+			Fw.Run(root, 2);
+
+			Assert.Equal(2, early.Count("tick"));
+			Assert.Equal(0, early.Count("lateTick"));
+			Assert.Equal(2, late.Count("lateTick"));
+		}
+
+		[Fact]
 		public void RootWithoutTickListWarnsAndRelayListThatIsMissingIsReported()
 		{
 			DeepThoughtRoot root = (DeepThoughtRoot)Neuron.generate("<root><recorder name=\"r\" relay=\"nowhere\"/></root>");
@@ -128,6 +142,26 @@ namespace Tests.Framework
 			Assert.Equal(1, target.Count("a"));
 			Fw.Run(root, 8);
 			Assert.Equal(2, target.Count("a"));
+		}
+
+		[Fact]
+		public void SequenceSentAgainWhileRunningTicksThroughOneRelay()
+		{
+			DeepThoughtRoot root = Fw.Root("<recorder name=\"target\"/>" +
+				"<sequence name=\"seq\"><node name=\"0\"><synapse name=\"a\" target=\"/target\" time=\"0.1\"/></node></sequence>");
+			Recorder target = (Recorder)root.getChild("target");
+			Sequence seq = (Sequence)root.getChild("seq");
+
+			seq.Send();
+			Fw.Run(root, 2);
+			seq.Send();
+			Fw.Run(root, 3);
+
+			Assert.Equal(1, root.getChild("tick").numChildren);
+			Assert.Equal(0, target.Count("a"));
+			Fw.Run(root, 3);
+			Assert.Equal(1, target.Count("a"));
+			Assert.Equal(0, root.getChild("tick").numChildren);
 		}
 
 		[Fact]

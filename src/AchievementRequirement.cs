@@ -167,7 +167,7 @@ public class AchievementRequirement
 
     public bool OnNeuronChanged(Neuron changedNeuron)
     {
-        if(TestValue(changedNeuron) && !_requirementMet)
+        if(!_requirementMet && TestValue(changedNeuron))
         {
             _requirementMet = true;
 			

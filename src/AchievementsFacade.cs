@@ -569,6 +569,7 @@ public class AchievementsFacade : Neuron
 			}
 		}
 
+		getChild("changeLog").kill();
 		Debug.Log("Merged Achievement Save Data");
 	}
 	

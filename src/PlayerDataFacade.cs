@@ -376,14 +376,14 @@ public class PlayerDataFacade : Neuron {
 		}
 		
 		// Level is compared before and after the add. A single call that crosses several levels
-		// therefore sends one level-up, adds one point and logs one metric.
+		// sends one level-up and logs one metric, but adds a point for each level gained.
 		int previousLevel = level;
         _totalxp.Value.Int += xpToAdd;
 		int newLevel = level;
 		
 		if(newLevel > previousLevel) {
 			if(_onLevelUp != null) _onLevelUp.Send();
-			LevelController.Instance.AddPoint();
+			for (int l = previousLevel; l < newLevel; l++) LevelController.Instance.AddPoint();
 			Debug.Log("TRACKING: LEVEL UP [" + newLevel.ToString() + "] ");
 			// The level is sent zero-padded to three digits, so 7 becomes "007".
 			Facades<TrackingFacade>.Instance.setMetricData("level", newLevel.ToString("D3"));

@@ -456,7 +456,7 @@ public class SaveDataFacade : Neuron
 			{
 				// Rebuilds the list without any occurrence of titlekey.
 				if (key != titlekey)
-					newkeylist += ";" + key;
+					newkeylist += (newkeylist == string.Empty ? string.Empty : ";") + key;
 			}
 
 			// Update PlayerPrefs and with new data

@@ -213,10 +213,17 @@ public class XMLLoader : Neuron
 		}
 		
 		// Cheap mode is a static flag, so it is set only around this one add and then reset to
-		// false.
+		// false, even when the add throws.
 		Neuron.cheapMode = Cheap;
-		Neuron child = parameter.add(Preprocess(xml), null);
-		Neuron.cheapMode = false;
+		Neuron child;
+		try
+		{
+			child = parameter.add(Preprocess(xml), null);
+		}
+		finally
+		{
+			Neuron.cheapMode = false;
+		}
 		HandleLoadComplete(parameter, child);
 		LoadChildren();
 	}

@@ -22,9 +22,11 @@ public sealed class DeepThoughtRoot : NeuronEx
     private Neuron lateTickRelayList;
     private Neuron enabledNeuron;
     /// <summary>
-    /// One list serves both tick and late tick; it is refilled on every call.
+    /// One list serves both tick and late tick. It is refilled whenever it was filled from the other
+    /// list or its count differs from the child count of the list being sent.
     /// </summary>
     private List<Neuron> _relays = new List<Neuron>();
+    private Neuron _relaysRoot;
     private bool initialised;
 
     public DeepThoughtRoot(Neuron parent, CreationParameters parameters)
@@ -97,11 +99,15 @@ public sealed class DeepThoughtRoot : NeuronEx
             return;
         }
 
-        // The list is refilled from the list being sent on every call, so tick relays never stand
-        // in for lateTick ones and a relay swapped for another is seen at once.
-        _relays.Clear();
+        // The list is refreshed only when the list sent or the child count changes; a relay swapped
+        // for another keeps the count and leaves the cached list as it was.
+        if (_relaysRoot != relayRoot || _relays.Count != relayRoot.numChildren)
+        {
+            _relaysRoot = relayRoot;
+            _relays.Clear();
 
-        relayRoot.getChildren(DeepThoughtRoot.RELAY_STRING, _relays);
+            relayRoot.getChildren(DeepThoughtRoot.RELAY_STRING, _relays);
+        }
 
         for (int i = 0; i < _relays.Count; ++i)
         {

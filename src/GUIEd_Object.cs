@@ -982,7 +982,7 @@ public class GUIEd_Object : MonoBehaviour
 				}
 			}
 		}
-		else
+		else if(Application.isPlaying)
 		{
 			_animating = false;
 			return;

@@ -198,9 +198,10 @@ public sealed partial class GUIObject : NeuronEx, IGUIObject
                 return 1;
             } else if (HasTextData()) {
                 return _textData.alphaInShader;
-            } else {
+            } else if (HasImageData()) {
                 return _imageData.alphaInShader;
             }
+            return 1;
         }
         set {
             if (HasTextData()) _textData.alphaInShader = value;
@@ -805,7 +806,8 @@ public sealed partial class GUIObject : NeuronEx, IGUIObject
             return _screenBounds;
         }
         
-        return bounds;
+        _screenBounds = bounds;
+        return _screenBounds;
     }
     
     /// <summary>

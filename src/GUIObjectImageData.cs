@@ -658,6 +658,7 @@ public class GUIObjectImageData
                 break;
             case Fitting.CROP:
                 //fit image to imageanchor
+                SetVerticesToRegion(_imageRegion);
                 MoveImageToAnchorPos();
                 //fit mesh to guiobject bounds, using texture coordinates
                 float pxo = PixelPerfectOffset;
@@ -705,16 +706,16 @@ public class GUIObjectImageData
                 Vector2[] uvNew = new Vector2[4];
                 uvNew[(int)VertId.TOP_LEFT] = new Vector2(
                                         ((newVertices[(int)VertId.TOP_LEFT].x - left) * oneOverWidth),
-                                        (top - newVertices[(int)VertId.BOTTOM_LEFT].y) * oneOverHeight);
+                                        1f - (top - newVertices[(int)VertId.TOP_LEFT].y) * oneOverHeight);
                 uvNew[(int)VertId.TOP_RIGHT] = new Vector2(
                                         (newVertices[(int)VertId.TOP_RIGHT].x - left) * oneOverWidth,
-                                        (top - newVertices[(int)VertId.BOTTOM_RIGHT].y) * oneOverHeight);
+                                        1f - (top - newVertices[(int)VertId.TOP_RIGHT].y) * oneOverHeight);
                 uvNew[(int)VertId.BOTTOM_LEFT] = new Vector2(
                                         (newVertices[(int)VertId.BOTTOM_LEFT].x - left) * oneOverWidth,
-                                        (top - newVertices[(int)VertId.TOP_LEFT].y) * oneOverHeight);
+                                        1f - (top - newVertices[(int)VertId.BOTTOM_LEFT].y) * oneOverHeight);
                 uvNew[(int)VertId.BOTTOM_RIGHT] = new Vector2(
                                         (newVertices[(int)VertId.BOTTOM_RIGHT].x - left) * oneOverWidth,
-                                        (top - newVertices[(int)VertId.TOP_RIGHT].y) * oneOverHeight);
+                                        1f - (top - newVertices[(int)VertId.BOTTOM_RIGHT].y) * oneOverHeight);
 
                 //reposition the image
                 Vector3 newPosition = new Vector3(

@@ -110,7 +110,7 @@ public class GUIScrollArea : Neuron, IGUIClippingArea
 			deactivated = false;
 			
 			Neuron n = _inputAreas.tryGetChild("clippingArea_" + index);
-			if ( !n.Boolean)
+			if ( string.IsNullOrEmpty(n.Text))
 			{
 				n.Text = getPath();
 				
@@ -130,7 +130,7 @@ public class GUIScrollArea : Neuron, IGUIClippingArea
 			index = 0;
 		}
 		
-		Neuron newInput = _inputAreas.getChild( "inputArea_" + index, true);
+		Neuron newInput = _inputAreas.getChild( "clippingArea_" + index, true);
 		newInput.Text = getPath();
 		
 		return ( index + 1 ) * (Facades<GUILayoutFacade>.Instance.ScreenWidth * 10f);
@@ -331,13 +331,13 @@ public class GUIScrollArea : Neuron, IGUIClippingArea
 	
 	public void ShiftPosition(Vector3 direction)
 	{
-		if (direction.y != 0f)
+		if (direction.y != 0f && VerticalSize > 0f)
 		{
 			float newPercentage = 1 - Mathf.Abs(Mathf.Clamp(_scrollOffset.y + direction.y, -VerticalSize, 0f) / VerticalSize); 
 			SetYPercentage(newPercentage, SetPercentageOptions.UpdateScrollbarY);
 		}	
 			
-		if (direction.x != 0f)
+		if (direction.x != 0f && HorizontalSize > 0f)
 		{
 			float newPercentage = 1 - Mathf.Abs(Mathf.Clamp(_scrollOffset.x + direction.x, 0f, HorizontalSize) / HorizontalSize); 
 			SetXPercentage(newPercentage, SetPercentageOptions.UpdateScrollbarX);

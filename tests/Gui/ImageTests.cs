@@ -44,5 +44,32 @@ namespace Tests.Gui
 			Assert.Equal(0.5f, a._object.alphaInShader);
 			Assert.NotEqual(0.5f, b.transform.Find("image anchor/image").GetComponent<MeshRenderer>().sharedMaterial.GetFloat("_Alpha"));
 		}
+
+		[Fact]
+		public void CroppedImageShowsItsTopLeftPartAtEachRefit()
+		{
+			GUIEd_Object c = GuiWorld.Element("c", 10, 20, 40, 20);
+			c.image = new Texture2D(64, 32);
+			c.imagefitting = GUIObjectImageData.Fitting.CROP;
+			GuiWorld.Screen("Menu", c);
+			Mesh mesh = c.transform.Find("image anchor/image").GetComponent<MeshFilter>().sharedMesh;
+			Assert.Equal(40f / 64f, mesh.uv[1].x, 4);
+			Assert.Equal(1f, mesh.uv[1].y, 4);
+			Assert.Equal(1f - 20f / 32f, mesh.uv[2].y, 4);
+
+			c._object.bounds.width = 50;
+			Assert.Equal(50f, mesh.vertices[1].x, 3);
+			Assert.Equal(50f / 64f, mesh.uv[1].x, 4);
+		}
+
+		[Fact]
+		public void ElementOutsideAScreenKeepsItsBoundsAndReadsFullAlpha()
+		{
+			GUIEd_Object free = GuiWorld.Element("free", 10, 20, 100, 50);
+			free.Refresh(null, GuiWorld.Root);
+			Assert.Equal(new Rect(10, 20, 100, 50), free._object.screenBounds);
+			Assert.Equal(new Rect(10, 20, 100, 50), free._object.screenBounds);
+			Assert.Equal(1f, free._object.alpha);
+		}
 	}
 }

@@ -49,6 +49,11 @@ namespace Tests.Gui
 			Assert.Same(options._object, title._object.getParent());
 			Assert.Equal(8, title.transform.Find("text").GetComponent<MeshFilter>().sharedMesh.vertices.Length);
 			Assert.NotNull(GameObject.Find("GUIEd_ExternalUpdater"));
+
+			float x = title.transform.Find("text").position.x;
+			title.xoffset = 50;
+			title.UpdateNodeValues();
+			Assert.Equal(x + 40, title.transform.Find("text").position.x, 3);
 		}
 	}
 }

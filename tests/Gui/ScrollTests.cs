@@ -63,5 +63,38 @@ namespace Tests.Gui
 			scroll.getChild("position").setValue("y", -1000f);
 			Assert.Equal(-300f, scroll.getNumber("position/y"), 3);
 		}
+
+		GUIScrollArea SecondArea(float contentsHeight, out GUIEd_Object inner)
+		{
+			GUIEd_Object box2 = GuiWorld.Element("ScrollBox", 100, 100, 200, 100);
+			GUIEd_Object container2 = GuiWorld.Element("ScrollContainer", 0, 0, 200, 100, "", box2);
+			inner = GuiWorld.Element("ScrollContents", 100, 100, 200, contentsHeight);
+			GuiWorld.Screen("Other", box2, inner);
+			GUIScrollArea area = container2._object.add("<scrollarea name=\"scroll2\"/>") as GUIScrollArea;
+			GuiWorld.Layout.GetDock("Other").message(Extensions.CreateMessage("initialise", "down"));
+			return area;
+		}
+
+		[Fact]
+		public void EachScrollAreaTakesItsOwnOffscreenSlot()
+		{
+			GUIEd_Object inner;
+			SecondArea(400, out inner);
+			float slot = GuiWorld.Layout.ScreenWidth * 10f;
+			Assert.Equal(100f + slot, contents.xoffset, 3);
+			Assert.Equal(100f + 2 * slot, inner.xoffset, 3);
+		}
+
+		[Fact]
+		public void ShiftsLeaveContentsThatFitInPlace()
+		{
+			GUIEd_Object inner;
+			GUIScrollArea area = SecondArea(100, out inner);
+			Transform cam = Facades<GUIRenderFacade>.Instance.GetCamera("scroll2scrollCamera").transform;
+			Vector3 before = cam.position;
+			area.message("<Neuron name=\"shiftY\" value=\"-50\"/>");
+			area.message("<Neuron name=\"shiftX\" value=\"20\"/>");
+			Assert.Equal(before, cam.position);
+		}
 	}
 }

@@ -1,3 +1,4 @@
+using System.Security;
 using System.Text;
 
 [System.Serializable]
@@ -17,13 +18,13 @@ public class GUIEd_Event
 		int i = 0;
 		foreach (GUIEd_Event e in eventList)
 		{
-			str.AppendFormat("<node name=\"{2}\"><synapse name=\"{0}\" target=\"{1}\"", e.message, e.target, i++);
+			str.AppendFormat("<node name=\"{2}\"><synapse name=\"{0}\" target=\"{1}\"", SecurityElement.Escape(e.message), SecurityElement.Escape(e.target), i++);
 			
 			foreach (GUIEd_EventArg arg in e.arguments)
 			{
 				if (arg.key != null && arg.key != string.Empty && arg.value != null && arg.value != string.Empty)
 				{
-					str.AppendFormat(" {0}=\"{1}\"", arg.key, arg.value);
+					str.AppendFormat(" {0}=\"{1}\"", arg.key, SecurityElement.Escape(arg.value));
 				}
 			}
 			str.Append("/></node>");

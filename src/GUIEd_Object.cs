@@ -430,6 +430,8 @@ public class GUIEd_Object : MonoBehaviour
 			_xml = null;
 		}
 		
+		if(_object == null) return;
+		
 		// assign image, texture and font packs after refreshing
 		if(image != null) _object.SetImageAsset(image);
 		if(texturePack != null) _object.SetTexturePackAsset(texturePack);

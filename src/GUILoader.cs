@@ -63,6 +63,7 @@ public class GUILoader : XMLLoader
 	{
 		if(_root != null){
 			(_root as Neuron).kill();
+			_root = null;
 		}
 	}
 }

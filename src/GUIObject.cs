@@ -824,8 +824,9 @@ public sealed partial class GUIObject : NeuronEx, IGUIObject
         normalizedRect.yMax = (rect.yMax / Facades<GUILayoutFacade>.Instance.ScreenHeight);
         if (screenSpace == ScreenSpace.BLOrigin)
         {
-            normalizedRect.yMin = 1.0f - normalizedRect.yMin;
-            normalizedRect.yMax = 1.0f - normalizedRect.yMax;
+            float yMin = normalizedRect.yMin;
+            normalizedRect.yMin = 1.0f - normalizedRect.yMax;
+            normalizedRect.yMax = 1.0f - yMin;
         }
     }
 

@@ -10,7 +10,7 @@ public class HUD : MonoBehaviour
 
 	const float ELEMENT_PULSE_SCALE = 4f;
 	const float ELEMENT_SHOW_SCALE = 4f;
-	private float iconScaleVel = 0f;
+	private Dictionary<EElement, float> iconScaleVel = new Dictionary<EElement, float>();
 
 	static float SCORE_PULSE_MULTIPLIER = 5f;
 
@@ -222,12 +222,15 @@ public class HUD : MonoBehaviour
 			
 			if (Mathf.Abs(currentScale - targetScale) > 0.01f)
 			{
+				float vel;
+				iconScaleVel.TryGetValue(pair.Key, out vel);
 				float newScale = Mathf.SmoothDamp(pair.Value.imageData._imageGameObjectAnchor.transform.localScale.x, 
 				                                  elementTargetScales[pair.Key], 
-				                                  ref iconScaleVel, 
+				                                  ref vel, 
 				                                  0.2f, 
 				                                  999f, 
 				                                  Time.deltaTime / Time.timeScale);
+				iconScaleVel[pair.Key] = vel;
 
 				pair.Value.imageData._imageGameObjectAnchor.transform.localScale = 
 					Vector3.right * newScale 

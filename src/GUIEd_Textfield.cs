@@ -62,6 +62,7 @@ public class GUIEd_Textfield : MonoBehaviour
 	{
 		deselectedState.text = _originalDeselectedText;
 		Text = _originalSelectedText;
+		_caratPosition = 0;
 		ApplyState(deselectedState);	
 		ApplyTextState(deselectedState);					
 	}
@@ -286,7 +287,7 @@ public class GUIEd_Textfield : MonoBehaviour
 		Vector2 zero = new Vector2(r.x, r.y); // the offset from the screen
 		Vector2 inputPos = (Vector2)Input.mousePosition - zero; // input position relative to the object
 		
-		int guiObjectCharacterPos = 0;
+		int guiObjectCharacterPos = Text.Length;
 		
 		for (int i=0; i<Text.Length; ++i)
 		{
@@ -298,8 +299,6 @@ public class GUIEd_Textfield : MonoBehaviour
 				break;
 			}
 		}
-		
-		guiObjectCharacterPos = Text.Length;
 		
 		_caratPosition = guiObjectCharacterPos;
 		MoveCarat(_caratPosition);

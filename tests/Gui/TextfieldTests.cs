@@ -70,5 +70,24 @@ namespace Tests.Gui
 			Host.Frame();
 			Assert.Equal(new[] { "A" }, log.got);
 		}
+
+		[Fact]
+		public void ClickInsideTextPutsTheCaratThereAndClearStartsItAgain()
+		{
+			field.BeginEntry();
+			Type("ABAB", KeyCode.A);
+			Input.SetMouse(100 + 14, 600 - 220);
+			Input.SetMouseButton(0, true);
+			Host.Frame();
+			Input.SetMouseButton(0, false);
+			Type("B", KeyCode.B);
+			Assert.Equal("ABBAB", field.Text);
+
+			Type("\n", KeyCode.Return);
+			field.Clear();
+			field.BeginEntry();
+			Type("A", KeyCode.A);
+			Assert.Equal("A", field.Text);
+		}
 	}
 }

@@ -140,7 +140,10 @@ public class GUIFont : DeepThought.Neuron
 			}
 
 			if (_fontPack == null)
+			{
 				Debug.LogError("'" + fontName + "' NOT FOUND!");
+				return;
+			}
 
 			// only actually load the font specified by the 
 			//  font handler's current font set
@@ -158,9 +161,23 @@ public class GUIFont : DeepThought.Neuron
 				}
 			}
 
+			if (fontText == null)
+			{
+				Debug.LogError("'" + fontName + "' has no font set " + currentFontSet);
+				return;
+			}
+
 			DeepThought.Neuron.cheapMode = true;
 			_pRootFontNeuron = DeepThought.Neuron.generate(fontText.text, null);
 			DeepThought.Neuron.cheapMode = false;
+
+			if (_pRootFontNeuron == null)
+			{
+				Debug.LogError("QRT - GUIFont::constructor() - the xml text was not generated into Neurons for font " 
+					+ getName());
+				return;
+			}
+
 			InitialiseKerning();
 
 			if (_nextLinkFacadePort > -1)
@@ -169,13 +186,6 @@ public class GUIFont : DeepThought.Neuron
 				++_nextLinkFacadePort;
 
 				_pRootFontNeuron.add("<UplinkFacade name=\"" + NodeName(XML_NODE.UPLINK_FACADE) + "\" port=\"" + _linkFacadePort + "\"/>", null);
-			}
-
-			if (_pRootFontNeuron == null)
-			{
-				Debug.LogError("QRT - GUIFont::constructor() - the xml text was not generated into Neurons for font " 
-					+ getName());
-				return;
 			}
 
 			// grab padding data from font file so we can get padding later
@@ -310,6 +320,7 @@ public class GUIFont : DeepThought.Neuron
                     thisChar._chnl, curPos, 1, thisChar._page, (byte) thisChar._yOffset);
 
                 sprites.Add(data);
+                curPos++;
 
                 width += thisChar._xAdvance * scale;
                 lastChar = thisChar;
@@ -645,7 +656,7 @@ public class GUIFont : DeepThought.Neuron
 				{
 					string textureName = (string) LookUpValueFromNode(XML_NODE.FILE, typeof(string), foundNode);
 
-					int lastEntryPoint = textureName.IndexOf(".");
+					int lastEntryPoint = textureName.Contains(".") ? textureName.LastIndexOf(".") : textureName.Length;
 					Texture pageTexture = null;
 
 					foreach (Texture2D texture in _fontSet.textures)

@@ -50,5 +50,20 @@ namespace Tests.Gui
 			score._object.visible = true;
 			Assert.True(GuiWorld.TextRenderer(score).enabled);
 		}
+
+		[Fact]
+		public void FontsWithNoPackOrNoFontSetAreSkippedAndLoadingGoesOn()
+		{
+			FontPack noSet = new GameObject("NoSet").AddComponent<FontPack>();
+			noSet.fontsets = new[] { new FontSet { name = "cyrillic", font = GuiWorld.Font.fontsets[0].font, textures = GuiWorld.Font.fontsets[0].textures } };
+			GUIFont.StaticInitialise(-1, new[] { GuiWorld.Font, noSet });
+			DeepThought.Neuron fonts = GuiWorld.Layout.getChild("fonts");
+			fonts.add("<GUIFont name=\"Missing\" value=\"Missing\"/>", null);
+			fonts.add("<GUIFont name=\"NoSet\" value=\"NoSet\"/>", null);
+			DeepThoughtBehaviour.DO_PAUSE_ASSET_LOADING = true;
+
+			GuiWorld.Layout.OnLocalisationLoaded();
+			Assert.False(DeepThoughtBehaviour.DO_PAUSE_ASSET_LOADING);
+		}
 	}
 }

@@ -80,6 +80,8 @@ public sealed partial class GUIObject
 		{
 			get
 			{
+				MakeMaterialUnique();
+
 				if (_textMaterial == null)
 				{
 					Debug.LogError(_parentGuiObject.monoObject.textid + ": has no material");
@@ -417,6 +419,7 @@ public sealed partial class GUIObject
 
 			if (_spriteData.Count == 0)
 			{
+				UnityEngine.Object.DestroyImmediate(guiGameObjectMeshFilter.sharedMesh);
 				guiGameObjectMeshFilter.mesh = new Mesh();
 				return false;
 			}
@@ -531,6 +534,7 @@ public sealed partial class GUIObject
 			mesh.colors		= vertexColours;
 
 
+			UnityEngine.Object.DestroyImmediate(guiGameObjectMeshFilter.sharedMesh);
 			guiGameObjectMeshFilter.mesh = mesh;
 
 			Texture finalTexture = _font.GetPageFromId(currentPageId);
@@ -626,6 +630,7 @@ public sealed partial class GUIObject
 				bakeCam.targetTexture = rt;
 
 
+				UnityEngine.Object.DestroyImmediate(_bakedText);
 				_bakedText = new Texture2D(rt.width, rt.height, TextureFormat.ARGB32, false);
 				_bakedText.wrapMode = TextureWrapMode.Clamp;
 				bakeCam.Render();
@@ -676,6 +681,7 @@ public sealed partial class GUIObject
 				mesh.colors = new Color[] {Color.white, Color.white, Color.white, Color.white};
 				mesh.uv2 = null;
 
+				UnityEngine.Object.DestroyImmediate(guiGameObjectMeshFilter.sharedMesh);
 				guiGameObjectMeshFilter.mesh = mesh;
 
 
@@ -683,13 +689,13 @@ public sealed partial class GUIObject
 				_shaderName = baked_shader;
 			}
 
-			string baked_fin_str = string.Format("{0}-{1}-{2}", _font._pFontName, currentPageId, _shaderName.Replace("/", "-"));
+			string baked_fin_str = string.Format("{0}-{1}-{2}-{3}", _font._pFontName, currentPageId, _shaderName.Replace("/", "-"), finalTexture.GetInstanceID());
 			if (tStyle != null)
 			{
 				baked_fin_str = string.Format("{0}-{1}", baked_fin_str, tStyle.getName());
 			}
 
-			if (Application.isPlaying == false || guiGameObjectMeshRenderer.sharedMaterial == null)
+			if (Application.isPlaying == false || guiGameObjectMeshRenderer.sharedMaterial == null || isBaked)
 			{
 				guiGameObjectMeshRenderer.sharedMaterial = Facades<GUIRenderFacade>.Instance.GetSharedGuiMaterial(baked_fin_str, finalTexture, _shaderName, string.Empty, _font._pFontDistance);
 			}

@@ -11,6 +11,8 @@ namespace UnityEngine
 	{
 		internal bool destroyed;
 		string objectName = "";
+		static int lastInstanceID;
+		int instanceID = ++lastInstanceID;
 
 		public string name
 		{
@@ -34,6 +36,11 @@ namespace UnityEngine
 		}
 
 		public HideFlags hideFlags { get; set; }
+
+		public int GetInstanceID()
+		{
+			return instanceID;
+		}
 
 		public override string ToString()
 		{
@@ -149,6 +156,7 @@ namespace UnityEngine
 			if ((object)source == null)
 			{
 				Object copy = (Object)original.MemberwiseClone();
+				copy.instanceID = ++lastInstanceID;
 				copy.name = original.name + "(Clone)";
 				return copy;
 			}

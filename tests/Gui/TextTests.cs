@@ -32,8 +32,35 @@ namespace Tests.Gui
 			Assert.Equal(1f - 32f / 128f, uv[0].y, 4);
 			Assert.Equal(8f, v[4].x - v[0].x, 3);
 
+			Mesh glyphs = TextMesh(title);
 			title._object.guiText = "";
 			Assert.Empty(TextMesh(title).vertices);
+			Assert.True(glyphs == null, "the replaced glyph mesh is destroyed");
+		}
+
+		[Fact]
+		public void TextAlphaReadsTheRendererMaterialBeforeAndAfterARebuild()
+		{
+			GUIEd_Object score = GuiWorld.Element("score", 10, 10, 200, 40, "A");
+			GuiWorld.Screen("Menu", score);
+			Assert.Equal(1f, score._object.alphaInShader);
+			score._object.alphaInShader = 0.5f;
+			score._object.guiText = "AB";
+			Assert.Equal(0.5f, score._object.alphaInShader);
+		}
+
+		[Fact]
+		public void BakedTextsEachShowTheirOwnBakedImage()
+		{
+			GUIEd_Object first = GuiWorld.Element("[BAKED]first", 10, 10, 200, 40, "A");
+			GUIEd_Object second = GuiWorld.Element("[BAKED]second", 10, 60, 200, 40, "AB");
+			GuiWorld.Screen("Menu", first, second);
+
+			Material one = GuiWorld.TextRenderer(first).sharedMaterial;
+			Material two = GuiWorld.TextRenderer(second).sharedMaterial;
+			Assert.Equal("Custom/VertexColorUnlit", one.shader.name);
+			Assert.NotEqual("testfont_0", one.mainTexture.name);
+			Assert.NotSame(one.mainTexture, two.mainTexture);
 		}
 
 		[Fact]

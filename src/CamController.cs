@@ -90,15 +90,19 @@ public class CamController : MonoBehaviour
     set
     {
       GetComponent<AntialiasingAsPostEffect>().enabled = value;
-      GetComponent<DepthOfFieldScatter>().enabled = value;
+      if (GetComponent<DepthOfFieldScatter>())
+      {
+        GetComponent<DepthOfFieldScatter>().enabled = value;
+      }
     }
   }
   
   public void SnapToPos (Vector3 pos, Vector3 eulerAngles, float dist=DEFAULT_DIST)
   {
-    currentPos = targetPos = new Vector3(pos.x, pos.y, pos.z - dist);
+    currentPos = new Vector3(pos.x, pos.y, pos.z - dist);
+    targetPos = pos;
 
-    targetDistanceFromTarget = -dist;
+    targetDistanceFromTarget = dist;
 
     transform.position = currentPos;
     transform.eulerAngles = targetEulerAngles = currentEulerAngles = eulerAngles;

@@ -40,6 +40,22 @@ namespace Tests.Game
 			cam.target = null;
 			cam.SnapToPos(new Vector3(5, 5, 0), Vector3.zero, 7);
 			Assert.Equal(new Vector3(5, 5, -7), cam.transform.position);
+			// A snapped camera stays where it was put, and follows a new target from the same distance behind.
+			Host.Frames(50);
+			Assert.True(Vector3.Distance(new Vector3(5, 5, -7), cam.transform.position) < 0.01f);
+			cam.target = player.transform;
+			Host.Frames(150);
+			Assert.Equal(player.transform.position.z - 7, cam.transform.position.z, 1);
+		}
+
+		[Fact]
+		public void ACameraWithoutDepthOfFieldIsSetUp()
+		{
+			GameObject plain = new GameObject("Camera");
+			plain.AddComponent<BloomAndLensFlares>();
+			AntialiasingAsPostEffect antialiasing = plain.AddComponent<AntialiasingAsPostEffect>();
+			plain.AddComponent<CamController>();
+			Assert.False(antialiasing.enabled);
 		}
 	}
 }

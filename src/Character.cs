@@ -133,10 +133,10 @@ public class Character : MonoBehaviour {
 	float timeoutBeepInterval = 0.5F;
 	
 	private GameObject _prefab;
-	SoftJointLimit lowTwistLimit;
-	SoftJointLimit highTwistLimit;
-	SoftJointLimit swing1Limit;
-	SoftJointLimit swing2Limit;
+	Dictionary<CharacterJoint, SoftJointLimit> lowTwistLimit = new Dictionary<CharacterJoint, SoftJointLimit>();
+	Dictionary<CharacterJoint, SoftJointLimit> highTwistLimit = new Dictionary<CharacterJoint, SoftJointLimit>();
+	Dictionary<CharacterJoint, SoftJointLimit> swing1Limit = new Dictionary<CharacterJoint, SoftJointLimit>();
+	Dictionary<CharacterJoint, SoftJointLimit> swing2Limit = new Dictionary<CharacterJoint, SoftJointLimit>();
 
 	SoftJointLimit stiffJoint = new SoftJointLimit();
 	
@@ -263,10 +263,10 @@ public class Character : MonoBehaviour {
 			_prefab = projectile;
 		}
 		foreach(CharacterJoint joint in GetComponentsInChildren<CharacterJoint>()) {
-			lowTwistLimit = joint.lowTwistLimit;
-			highTwistLimit = joint.highTwistLimit;
-			swing1Limit = joint.swing1Limit;
-			swing2Limit = joint.swing2Limit;
+			lowTwistLimit[joint] = joint.lowTwistLimit;
+			highTwistLimit[joint] = joint.highTwistLimit;
+			swing1Limit[joint] = joint.swing1Limit;
+			swing2Limit[joint] = joint.swing2Limit;
 		}
 	}
 	
@@ -344,7 +344,9 @@ public class Character : MonoBehaviour {
 			if ( timeoutBeepTimer <= 0 ) {
 				timeoutBeepTimer = timeoutBeepInterval;
 				timeoutBeepInterval *= 0.86F;
-				Facades<AudioFacade>.Instance.PlaySound("special_char_end");
+				if (Facades<AudioFacade>.Instance != null) {
+					Facades<AudioFacade>.Instance.PlaySound("special_char_end");
+				}
 			}
 			timeoutBeepTimer -= Time.deltaTime;
 			
@@ -496,7 +498,7 @@ public class Character : MonoBehaviour {
 				}
 			}
 		}
-		if (LevelController.Instance.player) {
+		if (isAI && LevelController.Instance.player) {
 			Invoke("FacePlayer", FACE_PLAYER_DELAY);
 		}
 		
@@ -698,10 +700,10 @@ public class Character : MonoBehaviour {
 	
 	void LoosenJoints() {
 		foreach(CharacterJoint joint in GetComponentsInChildren<CharacterJoint>()) {
-			joint.lowTwistLimit = lowTwistLimit;
-			joint.highTwistLimit = highTwistLimit;
-			joint.swing1Limit = swing1Limit;
-			joint.swing2Limit = swing2Limit;
+			joint.lowTwistLimit = lowTwistLimit[joint];
+			joint.highTwistLimit = highTwistLimit[joint];
+			joint.swing1Limit = swing1Limit[joint];
+			joint.swing2Limit = swing2Limit[joint];
 		}
 	}
 	

@@ -8,6 +8,7 @@ public class Flasher : MonoBehaviour {
 	private const float FADE_OUT_TIME = 0.2f;
 	
 	private float hitWhiteAmt = 0;
+	private float appliedBlend = 0;
 
 	List<Material> materials = new List<Material>();
 	
@@ -32,13 +33,14 @@ public class Flasher : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		if (blendAmount <= 0) { return; }
+		if (blendAmount <= 0 && appliedBlend <= 0) { return; }
 		
 		hitWhiteAmt = Mathf.Clamp01(hitWhiteAmt - Time.deltaTime/ FADE_OUT_TIME);
 
 		foreach (Material mat in materials) {
 			mat.SetFloat("_Blend", blendAmount);
 		}
+		appliedBlend = blendAmount;
 	}
 	
 	

@@ -37,6 +37,9 @@ namespace Tests.Game
 
 			float remaining = level.timeRemaining;
 			float start = Time.time;
+			// The boss is on the player's right; the player still faces left from the walk.
+			Hold(KeyCode.RightArrow, 2);
+			Assert.Equal(1, player.facing);
 			for (int i = 0; i < 40 && !boss.died; i++)
 			{
 				Hold(KeyCode.Space, 2);

@@ -33,6 +33,14 @@ namespace Tests.Game
 			Assert.True(skin.GetFloat("_Blend") > 0.5f);
 			Host.Frames(20);
 			Assert.Equal(0, skin.GetFloat("_Blend"));
+			// Held white, then let go with no flash running: the skin goes back to its colours.
+			Flasher flasher = enemy.GetComponent<Flasher>();
+			flasher.whiteOverride = true;
+			Host.Frame();
+			Assert.Equal(1, skin.GetFloat("_Blend"));
+			flasher.whiteOverride = false;
+			Host.Frame();
+			Assert.Equal(0, skin.GetFloat("_Blend"));
 			enemy.hit(1, new Vector3(0, 10, 10));
 			Assert.True(enemy.died);
 			GameObject piece = GameObject.Find("Cloned piece: body");
@@ -43,14 +51,18 @@ namespace Tests.Game
 			Host.Frames(250);
 			Assert.Null(GameObject.Find("Cloned piece: body"));
 
-			// A hit on the player shakes the screen (the level's emitters burst) and slows time for a second of real time.
+			// A hit on the player shakes the screen (the level's emitters burst) and slows time for a second of real time;
+			// the player keeps facing the way it was going.
 			ParticleSystem drips = GameObject.Find("Drips").GetComponent<ParticleSystem>();
+			Hold(KeyCode.LeftArrow, 2);
 			player.hit(1);
 			Assert.Equal(4, player.hitPoints);
 			Assert.Equal(5, drips.particleCount);
 			Assert.Equal(0.1f, Time.timeScale);
 			Host.Frames(51);
 			Assert.Equal(1f, Time.timeScale);
+			Host.Frames(10);
+			Assert.Equal(-1, player.facing);
 
 			// Off the level: a life lost, then a new turtle of the same type at the respawn point.
 			Object.Destroy(GameObject.Find("Ground"));

@@ -103,7 +103,7 @@ public class EarthProjectile : MonoBehaviour
 	{
 		Vector3 hitVelocity = Vector3.zero;
 
-		if (Vector3.Distance(transform.position, collider.transform.position) < 3)
+		if (Vector3.Distance(transform.position, character.transform.position) < 3)
 		{
 			switch(Random.Range(0,4))
 			{
@@ -121,7 +121,7 @@ public class EarthProjectile : MonoBehaviour
 		}
 		else
 		{
-			hitVelocity = (collider.transform.position - transform.position).normalized * 20;
+			hitVelocity = (character.transform.position - transform.position).normalized * 20;
 		}
 		
 		character.hit(hitPoints, hitVelocity);

@@ -136,6 +136,7 @@ public class LightningProjectile : MonoBehaviour
     {
         this.lifetime = lifetime;
         this.isBeingDestroyed = false;
+        CancelInvoke("Sleep");
 
         lpc.source = launchInfo.source;
 
@@ -210,7 +211,7 @@ public class LightningProjectile : MonoBehaviour
         collider.enabled = false;
         rigidbody.velocity = Vector3.zero;
         isBeingDestroyed = true;
-        // A WakeUp during this second does not cancel the pending Sleep call.
+        // A WakeUp during this second cancels the pending Sleep call.
         Invoke("Sleep", 1.0f);
     }
 

@@ -188,15 +188,16 @@ public class Projectile : MonoBehaviour {
         
 	private void hitCharacter(Character character) {
         Vector3 knockback = Vector3.zero;
-        // A 50% roll, or the projectile's own character being a gold turtle, switches the
-        // knockbackEffect field to BLAST. That setting stays for later hits from this projectile.
+        // A 50% roll, or the projectile's own character being a gold turtle, makes this hit a
+        // BLAST whatever the knockbackEffect field says; later hits roll again.
+        EKnockbackEffect effect = knockbackEffect;
         if (Random.value < 0.5f || this.character && this.character.type == EElement.TURTLE_GOLD)
         {
-            knockbackEffect = EKnockbackEffect.BLAST;
+            effect = EKnockbackEffect.BLAST;
         }
-        switch(knockbackEffect) {
+        switch(effect) {
             case EKnockbackEffect.BLAST:
-            if(Vector3.Distance(transform.position, collider.transform.position) < 3) {
+            if(Vector3.Distance(transform.position, character.transform.position) < 3) {
                 
                 // Random.Range with ints excludes the maximum, so values run 0–3: case 0 or 1
                 // (half the time), case 2 and case 3 a quarter each.
@@ -217,7 +218,7 @@ public class Projectile : MonoBehaviour {
                 
             }
             else {
-                Vector3 pos = collider.transform.position - transform.position;
+                Vector3 pos = character.transform.position - transform.position;
                 knockback = pos.normalized * 20;
             }
             break;

@@ -370,8 +370,8 @@ public class LevelController : MonoBehaviour {
 		
 		GameObject spawner;
 		do {
-			spawner = sortedSpawners[Random.Range(0, Mathf.Min( NUM_CLOSEST_SPAWNERS, sortedSpawners.Count-1))];
-		} while (spawner == lastEnemySpawner);
+			spawner = sortedSpawners[Random.Range(0, Mathf.Min( NUM_CLOSEST_SPAWNERS, sortedSpawners.Count))];
+		} while (spawner == lastEnemySpawner && sortedSpawners.Count > 1);
 		
 		lastEnemySpawner = spawner;
 		spawner.GetComponent<CharacterSpawner>().spawn(ResourceLoader.GetPrefabRef(Character.GetCharacterResourcePath (enemyToSpawn.type)), 1, "");

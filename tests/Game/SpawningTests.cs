@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Reflection;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 using static Tests.Game.Play;
@@ -87,6 +89,50 @@ namespace Tests.Game
 				Assert.NotSame(enemies[i - 1].parentSpawner, enemies[i].parentSpawner);
 				Assert.Equal("Enemy Spawner", enemies[i].parentSpawner.gameObject.tag);
 			}
+		}
+
+		// Five seconds of waves from the given spawners, run on a thread of their own with a time limit, since a wave
+		// that finds no spawner hangs the frame loop. Returns what the spawners made.
+		static List<GameObject> Waves(LevelController level, params CharacterSpawner[] used)
+		{
+			typeof(LevelController).GetField("enemySpawners", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(level, System.Array.ConvertAll(used, s => s.gameObject));
+			List<GameObject> spawned = new List<GameObject>();
+			Thread frames = new Thread(() =>
+			{
+				for (int i = 0; i < 250; i++)
+				{
+					Host.Frame();
+					foreach (CharacterSpawner s in used)
+					{
+						if ((object)s.lastObjectSpawned != null && !spawned.Contains(s.lastObjectSpawned))
+						{
+							spawned.Add(s.lastObjectSpawned);
+						}
+					}
+				}
+			});
+			frames.IsBackground = true;
+			frames.Start();
+			Assert.True(frames.Join(System.TimeSpan.FromSeconds(60)));
+			return spawned;
+		}
+
+		[Fact]
+		public void WavesFromTwoSpawnersTakeTurnsAndFromOneAllComeFromIt()
+		{
+			LevelController level = Level(3);
+			Player().isAlwaysInvincible = true;
+			level.maxEnemySpawnInterval = level.minEnemySpawnInterval = 1;
+			CharacterSpawner one = level.transform.Find("EnemySpawner2").GetComponent<CharacterSpawner>();
+			CharacterSpawner two = level.transform.Find("EnemySpawner3").GetComponent<CharacterSpawner>();
+			List<GameObject> spawned = Waves(level, one, two);
+			Assert.True(spawned.Count >= 3);
+			Assert.True(spawned.Exists(g => g.GetComponent<Character>().parentSpawner == one));
+			Assert.True(spawned.Exists(g => g.GetComponent<Character>().parentSpawner == two));
+			GameObject last = one.lastObjectSpawned;
+			spawned = Waves(level, one);
+			spawned.Remove(last);
+			Assert.True(spawned.Count >= 3);
 		}
 	}
 }

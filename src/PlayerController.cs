@@ -17,7 +17,7 @@ public class PlayerController : CharacterController
 			if (isLocked)
 				return false;
 
-			return Keys.left;
+			return Keys.left || onscreen_Left;
 		}
 	}
 	public override bool isRightPressed
@@ -27,7 +27,7 @@ public class PlayerController : CharacterController
 			if (isLocked)
 				return false;
 
-			return Keys.right;
+			return Keys.right || onscreen_Right;
 		}
 		
 	}
@@ -38,7 +38,7 @@ public class PlayerController : CharacterController
 			if (isLocked)
 				return false;
 			
-			return Keys.jump;
+			return Keys.jump || onscreen_Jump;
 		}
 	}
 	public override bool isAttackPressed
@@ -48,7 +48,7 @@ public class PlayerController : CharacterController
 			if (isLocked)
 				return false;
 			
-			return Keys.attack;
+			return Keys.attack || onscreen_Attack;
 		}
 	}
 }

@@ -51,6 +51,14 @@ namespace Tests.Game
 			Hold(KeyCode.RightArrow, 25);
 			Assert.InRange(body.position.x - start.x, 3.5f, 4.1f);
 			Assert.Equal(start.y, body.position.y, 1);
+			// The on-screen control runs the same way as the key.
+			PlayerController touch = (PlayerController)player.controller;
+			float x = body.position.x;
+			touch.onscreen_Left = true;
+			Host.Frames(25);
+			touch.onscreen_Left = false;
+			Assert.InRange(x - body.position.x, 3f, 4.1f);
+			Host.Frames(10);
 
 			// Jump, then a second jump in the fall.
 			Input.SetKey(KeyCode.UpArrow, true);

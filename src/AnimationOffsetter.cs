@@ -25,11 +25,11 @@ public class AnimationOffsetter : MonoBehaviour {
 	{
 		doing = true;
 		startTime = Time.time;
+		animation.Stop();
 		foreach (AnimationState state in animation) {
 			state.normalizedTime = offset;
 			state.speed = timescale;
 		}
-		animation.Stop();
 	}
 	
 	// Update is called once per frame

@@ -102,6 +102,12 @@ namespace Tests.Game
 			Host.Frames(10);
 			Assert.Equal(2, animation["idle"].speed);
 			Assert.InRange(animation["idle"].time, 0.7f, 0.85f);
+			// With an offset, playback begins there.
+			offsetter.offset = 0.5f;
+			offsetter.delay = 0;
+			offsetter.Do();
+			Host.Frame();
+			Assert.InRange(animation["idle"].normalizedTime, 0.5f, 0.6f);
 
 			GameObject smoke = new GameObject("Smoke");
 			smoke.AddComponent<AnimDestroyer>();

@@ -30,6 +30,7 @@ public class Animator {
     if (!animation[animName])
     {
       Debug.LogError("Tried to play animation that doesn't exist: "+animName);
+      return;
     }
     
 	  animation[animName].time = 0;
@@ -79,6 +80,7 @@ public class Animator {
     if (!animation[animName])
     {
       Debug.Log("tried to set speed of nonexistant anim: "+animName);
+      return;
     }
     animation[animName].speed = speed;
   }

@@ -2,7 +2,7 @@
  * A cover that stays pinned until a character touches it, then tumbles and falls, plays one clang
  * and is destroyed three seconds later. Awake freezes the body. OnCollisionEnter looks for a
  * Character on the touching object or its children and calls Fall. Fall unfreezes the body, spins
- * it and drives it downward. Update keeps adding a small upward force every frame.
+ * it and drives it downward. FixedUpdate keeps adding a small upward force every physics step.
  */
 using UnityEngine;
 using System.Collections.Generic;
@@ -75,7 +75,7 @@ public class Manhole : MonoBehaviour
 
     //_____________________________________________________________________________________________
 
-    void Update()
+    void FixedUpdate()
     {
         // This also runs while the body is frozen, where it has no effect.
         rigidbody.AddForce(Vector3.up * 10);

@@ -19,6 +19,7 @@ public class PizzaSlicePickup : MonoBehaviour {
 	private Vector3 initPos;
 	private Vector3 wobbleOffset;
 	private float spawnTime;
+	private bool collected;
 
 	private void Start() {
 		initPos = transform.position;
@@ -34,7 +35,8 @@ public class PizzaSlicePickup : MonoBehaviour {
 	private void OnTriggerStay(Collider collider) {
 		// Contacts are ignored for half a second after spawning: a slice spawned at t=10 can be
 		// collected from t=10.5.
-		if(Time.time < spawnTime + ACTIVATE_DELAY) return;
+		if(Time.time < spawnTime + ACTIVATE_DELAY || collected) return;
+		collected = true;
 
 		LevelController.Instance.PizzaSliceCollected();
 		
@@ -42,7 +44,7 @@ public class PizzaSlicePickup : MonoBehaviour {
 			particleSystem.enableEmission = false;
 			// Particle systems are detached with emission off and destroyed two seconds later, so
 			// the particles already emitted stay on screen after the pickup is gone.
-			particleSystem.transform.parent = transform.root;
+			particleSystem.transform.parent = transform.parent;
 			Object.Destroy(particleSystem.gameObject, 2);
 		}
 		

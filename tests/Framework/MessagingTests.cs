@@ -127,7 +127,7 @@ namespace Tests.Framework
 		}
 
 		[Fact]
-		public void SequenceSentAgainRestartsItsTimer()
+		public void SequenceSentAgainRestartsItsTimerAndTicksThroughOneRelay()
 		{
 			DeepThoughtRoot root = Fw.Root("<recorder name=\"target\"/>" +
 				"<sequence name=\"seq\"><node name=\"0\"><synapse name=\"a\" target=\"/target\" time=\"0.1\"/></node></sequence>");
@@ -142,25 +142,15 @@ namespace Tests.Framework
 			Assert.Equal(1, target.Count("a"));
 			Fw.Run(root, 8);
 			Assert.Equal(2, target.Count("a"));
-		}
-
-		[Fact]
-		public void SequenceSentAgainWhileRunningTicksThroughOneRelay()
-		{
-			DeepThoughtRoot root = Fw.Root("<recorder name=\"target\"/>" +
-				"<sequence name=\"seq\"><node name=\"0\"><synapse name=\"a\" target=\"/target\" time=\"0.1\"/></node></sequence>");
-			Recorder target = (Recorder)root.getChild("target");
-			Sequence seq = (Sequence)root.getChild("seq");
 
 			seq.Send();
 			Fw.Run(root, 2);
 			seq.Send();
 			Fw.Run(root, 3);
-
 			Assert.Equal(1, root.getChild("tick").numChildren);
-			Assert.Equal(0, target.Count("a"));
+			Assert.Equal(2, target.Count("a"));
 			Fw.Run(root, 3);
-			Assert.Equal(1, target.Count("a"));
+			Assert.Equal(3, target.Count("a"));
 			Assert.Equal(0, root.getChild("tick").numChildren);
 		}
 

@@ -630,7 +630,7 @@ public class LevelController : MonoBehaviour {
 	private float enemySpawnDelay {
 		get {
 			if (player) {
-				if (player.type == EElement.TURTLE_GOLD || player.type == EElement.SENSEI) {
+				if (player.type == EElement.TURTLE_GOLD || player.type == EElement.SENSEI || player.type == EElement.SPLINTER_CLASSIC) {
 					return minEnemySpawnInterval;
 				}
 			}

@@ -359,7 +359,7 @@ public class LevelController : MonoBehaviour {
 		
 		if (HUD.Instance) HUD.Instance.ShowTopBar();
 
-		camera.targetDistanceFromTarget = LevelController.TIMEOUT_FLASH_TIME;
+		camera.targetDistanceFromTarget = CamController.DEFAULT_DIST;
 
 		
 	}
@@ -541,7 +541,7 @@ public class LevelController : MonoBehaviour {
 		
 		Invoke_TimeScaleIndependent(delegate {
 			camera.target = player.transform;
-			camera.targetDistanceFromTarget = TIMEOUT_FLASH_TIME;
+			camera.targetDistanceFromTarget = CamController.DEFAULT_DIST;
 			camera.followEase = 0.15f;
 			
 			player.controller.isLocked = false;
@@ -611,7 +611,7 @@ public class LevelController : MonoBehaviour {
 		
 		set {
 			_isTransformCam = value;
-			camera.targetDistanceFromTarget = value ? 5 : TIMEOUT_FLASH_TIME;
+			camera.targetDistanceFromTarget = value ? 5 : CamController.DEFAULT_DIST;
 			camera.targetEulerAngles = value ? CamController.SLOW_MO_EULER_ANGLES : CamController.REGULAR_EULER_ANGLES;
 			camera.yOffset = value ? -1 : 1.5f;
 			setTimeScale(_isTransformCam ? 0.2f : 1, 0);

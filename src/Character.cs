@@ -542,7 +542,7 @@ public class Character : MonoBehaviour {
 				LevelController.Instance.setTimeScale(timeScaleAndDurationOnDeath);
 			}
 			if (isHuman) {
-				LevelController.Instance.camera.targetDistanceFromTarget = 7;
+				LevelController.Instance.camera.targetDistanceFromTarget = CamController.KILL_CAM_DIST;
 				LevelController.Instance.camera.targetEulerAngles = Vector3.zero;
 			}
 		}

@@ -302,7 +302,7 @@ public class LevelController : MonoBehaviour {
 	public void StartGame () {
 		state = EState.GAME;
 		camera.SnapToPos(camIntroEndPos.position, camIntroEndPosEulerAngles);
-		camera.targetDistanceFromTarget = 7;
+		camera.targetDistanceFromTarget = CamController.INTRO_DIST;
 		
 		spawnPlayer(0.5f);
 		
@@ -502,7 +502,7 @@ public class LevelController : MonoBehaviour {
 		
 	 	camera.target = playerRespawn.transform;
 		camera.targetEulerAngles = Vector3.zero;
-		camera.followEase = 0.15f;
+		camera.followEase = CamController.REGULAR_FOLLOW_EASE;
 	}
 	
 	void SpawnPlayerDelay()
@@ -525,9 +525,9 @@ public class LevelController : MonoBehaviour {
 		activeBossSpawner = GetBossSpawner();
 		
 		camera.target = activeBossSpawner.transform;
-		camera.targetDistanceFromTarget = 8;
+		camera.targetDistanceFromTarget = CamController.BELL_ZOOM_DIST;
 		camera.targetEulerAngles = Vector3.zero;
-		camera.followEase = 0.4f;
+		camera.followEase = CamController.BOSS_FOLLOW_EASE;
 		
 		bool prevIsAlwaysInvincible = player.isAlwaysInvincible;
 		
@@ -542,7 +542,7 @@ public class LevelController : MonoBehaviour {
 		Invoke_TimeScaleIndependent(delegate {
 			camera.target = player.transform;
 			camera.targetDistanceFromTarget = CamController.DEFAULT_DIST;
-			camera.followEase = 0.15f;
+			camera.followEase = CamController.REGULAR_FOLLOW_EASE;
 			
 			player.controller.isLocked = false;
 		}, zoomTime);
@@ -611,9 +611,9 @@ public class LevelController : MonoBehaviour {
 		
 		set {
 			_isTransformCam = value;
-			camera.targetDistanceFromTarget = value ? 5 : CamController.DEFAULT_DIST;
+			camera.targetDistanceFromTarget = value ? CamController.SPECIAL_TRANSFORM_DIST : CamController.DEFAULT_DIST;
 			camera.targetEulerAngles = value ? CamController.SLOW_MO_EULER_ANGLES : CamController.REGULAR_EULER_ANGLES;
-			camera.yOffset = value ? -1 : 1.5f;
+			camera.yOffset = value ? CamController.SLOW_MO_Y_OFFSET : CamController.REGULAR_Y_OFFSET;
 			setTimeScale(_isTransformCam ? 0.2f : 1, 0);
 		}
 	}

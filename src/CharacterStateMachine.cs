@@ -194,7 +194,7 @@ public class CharacterStateMachine : StateMachine
 		
         // Only the vertical velocity is replaced, so horizontal momentum is kept; double jumps
         // from other states enter here too.
-        target.container.rigidbody.velocity = new Vector3( target.container.rigidbody.velocity.x, 19f, target.container.rigidbody.velocity.z );
+        target.container.rigidbody.velocity = new Vector3( target.container.rigidbody.velocity.x, Character.PLAYER_JUMP_HEIGHT, target.container.rigidbody.velocity.z );
 	}
 	
 	private void jumpUpdate()
@@ -437,7 +437,7 @@ public class CharacterStateMachine : StateMachine
 		target.animator.queueAnim("jump_down", 0.3f);
 				
         // Three quarters of the jump velocity, which is 14.25.
-        target.container.rigidbody.velocity = new Vector3( target.container.rigidbody.velocity.x, 19f * 0.75f, target.container.rigidbody.velocity.z );
+        target.container.rigidbody.velocity = new Vector3( target.container.rigidbody.velocity.x, Character.PLAYER_JUMP_HEIGHT * 0.75f, target.container.rigidbody.velocity.z );
         
 		// transformEnd clears this flag, so every way out of the spin ends bullet time.
 		if(target.doBulletTimeOnTransform)

@@ -45,7 +45,7 @@ public class ElementSpawner : Spawner
 
         do
         {
-            var myType = (LevelLoader.Instance._level == 0) ? possibleElements_Classic : possibleElements;
+            var myType = (LevelLoader.Instance._level == ELevel.CLASSIC) ? possibleElements_Classic : possibleElements;
 
             // The pick is repeated while it matches the player's type; with four different
             // choices, at least three always pass.

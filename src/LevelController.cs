@@ -123,7 +123,7 @@ public class LevelController : MonoBehaviour {
 
 	private Dictionary<Rigidbody, RigidbodyInterpolation> allRigidbodyInterpolations = new Dictionary<Rigidbody, RigidbodyInterpolation>();
 
-	private List<int> help = new List<int>(new int[] {0, 1, 2, 123});
+	private List<int> help = new List<int>(new int[] {0, 1, 2, HUD.NO_HELP});
 
 	private bool _gameStarted = false;
 	
@@ -224,7 +224,7 @@ public class LevelController : MonoBehaviour {
 		
 		if (Facades<FlowFacade>.Instance != null && Facades<FlowFacade>.Instance.CurrentLocation != "Game") return;
 		
-		if (state == EState.INTRO) UpdateIntro(IntroZoomFunction(introT += introSpeedMultiplier * Time.deltaTime/4));
+		if (state == EState.INTRO) UpdateIntro(IntroZoomFunction(introT += introSpeedMultiplier * Time.deltaTime/INTRO_ZOOM_TIME));
 		
 		if (player && state == EState.TUTORIAL) {
 			UpdateTutorial(0, player.controller.isLeftPressed || player.controller.isRightPressed);

@@ -188,13 +188,13 @@ public class NeuronEx : Neuron
 			getValue().addObserver(messageItem.NeuronRef);
 			break;
 		case "log":
-			Debug.Log("[" + getName() + "]: " + ((Neuron)messageItem).Text);
+			Debug.Log("[" + getName() + "]: " + messageItem.Text);
 			break;
 		case "warning":
-			Debug.LogWarning("[" + getName() + "]: " + ((Neuron)messageItem).Text);
+			Debug.LogWarning("[" + getName() + "]: " + messageItem.Text);
 			break;
 		case "error":
-			Debug.LogError("[" + getName() + "]: " + ((Neuron)messageItem).Text);
+			Debug.LogError("[" + getName() + "]: " + messageItem.Text);
 			break;
 		default:
 			base.onMessage(messageItem, resultItem);

@@ -58,7 +58,7 @@ public class VectorNeuron : NeuronEx
 	private void RefreshVectorValue()
 	{
 		UnityEngine.Debug.Log("Refresh Vector!");
-		_vector = new Vector4((float)getNumber("x"), (float)getNumber("y"), (float)getNumber("z"), (float)getNumber("w"));
+		_vector = new Vector4(getNumber("x"), getNumber("y"), getNumber("z"), getNumber("w"));
 	}
 	
 	public override bool onChange(string changePath)

@@ -61,7 +61,7 @@ public abstract class StateMachine
 	
 	public Enum currentStateId 
 	{ 
-		get { return (Enum)currentState.id; } 
+		get { return currentState.id; } 
 	}
 	
 	/**

@@ -96,7 +96,7 @@ public abstract class StateMachine
 			/// <summary>
 			/// A private enum gives the inactive state an id that no machine registers.
 			/// </summary>
-			enum Asd
+			enum InactiveStateId
 			{
 				INACTIVE,
 			}
@@ -108,7 +108,7 @@ public abstract class StateMachine
 					// Created once and shared by every machine.
 					if(inactive == null)
 					{
-						inactive = new State(Asd.INACTIVE, doNothing, doNothing, doNothing); 
+						inactive = new State(InactiveStateId.INACTIVE, doNothing, doNothing, doNothing); 
 					}
 					
 					return inactive;

@@ -378,8 +378,8 @@ public class XMLLoaderBehaviour : MonoBehaviour
 				DateTime startTime = DateTime.Now;
 				while (!www.isDone)
 				{
-					DateTime deltaTime = DateTime.Now;
-					if ((deltaTime - startTime).TotalSeconds > 45.0d)
+					DateTime now = DateTime.Now;
+					if ((now - startTime).TotalSeconds > 45.0d)
 					{
 						Debug.LogError("Editor: XML Load Timeout!");
 						return;

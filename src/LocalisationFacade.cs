@@ -70,7 +70,7 @@ public sealed class LocalisationFacade : LocalisationNode
 			}
 			else
 			{
-				localisationLoadCompelte(localisation);
+				localisationLoadComplete(localisation);
 			}
 			break;
 					
@@ -83,7 +83,7 @@ public sealed class LocalisationFacade : LocalisationNode
 	
 	#region Load-Localisation
 	
-	private void localisationLoadCompelte(Neuron localisation)
+	private void localisationLoadComplete(Neuron localisation)
 	{
 		// Save xml data
 		_localisation = localisation;

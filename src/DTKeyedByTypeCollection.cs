@@ -67,15 +67,15 @@ public class DTKeyedByTypeCollection<TItem> : KeyedCollection<System.Type, TItem
     }
 
 
-    protected override void InsertItem(int index, TItem kind)
+    protected override void InsertItem(int index, TItem item)
     { 
-		base.InsertItem(index, kind);  
+		base.InsertItem(index, item);  
 	}
 	
 	
-    protected override  void SetItem(int index, TItem kind)
+    protected override  void SetItem(int index, TItem item)
     { 
-		base.SetItem(index, kind);  
+		base.SetItem(index, item);  
 	}
 
 

@@ -220,8 +220,8 @@ public sealed class DeepThoughtBehaviour:MonoBehaviour
     /// </summary>
     private void CreatePrefab(GameObject prefab)
     {
-        var wid = Instantiate(prefab) as GameObject;
-        var screenObj = wid.GetComponent<GUIEd_Screen>();
+        var instance = Instantiate(prefab) as GameObject;
+        var screenObj = instance.GetComponent<GUIEd_Screen>();
         if (screenObj != null)
             screenObj.Initialise();
     }

@@ -342,7 +342,7 @@ public class GUIFont : DeepThought.Neuron
 		float lineHeight = _pFontLineHeight * scale * lineHeightScale;
 		
 		// used to determine the widest point of a line at the page end
-		float lastSpaceXPos = -1;
+		float lastSpaceIndex = -1;
 		
 		int spriteCount = sprites.Count;
 		int lastCharId = spriteCount - 1;
@@ -361,7 +361,7 @@ public class GUIFont : DeepThought.Neuron
             {
                 lineWidth = 0.0f;
                 lineNum++;
-                lastSpaceXPos = -1;
+                lastSpaceIndex = -1;
 
                 curYPos -= (lineHeight * prevData._break);
             }
@@ -376,20 +376,20 @@ public class GUIFont : DeepThought.Neuron
                     lineWidth = 0.0f;
 
                     // we want to restart the run of sprites at the last 'space' so
-                    if (lastSpaceXPos == curPos - 1 || lastSpaceXPos <= 0)
+                    if (lastSpaceIndex == curPos - 1 || lastSpaceIndex <= 0)
                     {
                         // this line has just been too much for one char, show it on next line
                         lineWidth = 0.0f;
                     }
                     else
                     {
-                        GUIFontSpriteData nextSpriteData = sprites[(int) lastSpaceXPos+1];
+                        GUIFontSpriteData nextSpriteData = sprites[(int) lastSpaceIndex+1];
 
                         float spaceXStart = nextSpriteData._worldCoOrds.x;
                         float spaceYStart = -lineHeight;
                         
                         // go back and change all x and y co-ordinates from the last space on
-                        for (int j = (int) lastSpaceXPos+1; j < curPos; ++j)
+                        for (int j = (int) lastSpaceIndex+1; j < curPos; ++j)
                         {
                             sprites[j]._lineNumber = lineNum;
                             sprites[j]._worldCoOrds.y += spaceYStart;
@@ -403,7 +403,7 @@ public class GUIFont : DeepThought.Neuron
                     }
                     
                     // reset for next line run
-                    lastSpaceXPos = - 1;
+                    lastSpaceIndex = - 1;
                 }
             }
 
@@ -412,7 +412,7 @@ public class GUIFont : DeepThought.Neuron
             data._worldCoOrds.y = curYPos;
 
             if (data._charId == 32)
-                lastSpaceXPos = curPos;
+                lastSpaceIndex = curPos;
 
             curPos++;
             prevData = data;

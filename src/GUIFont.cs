@@ -261,38 +261,38 @@ public class GUIFont : DeepThought.Neuron
 		float width = 0;
 		GUIFontChar lastChar = null;
 
-		char previousTicker = (char) 0;
-		foreach (char ticker in text)
+		char previousCharacter = (char) 0;
+		foreach (char character in text)
 		{        
 			
-			if (ticker == '\t')
+			if (character == '\t')
 			{
-				previousTicker = ticker;
+				previousCharacter = character;
 			}
-			else if (ticker == '\r')
+			else if (character == '\r')
 			{
-				if (previousTicker != '\n' && sprites.Count > 0)
+				if (previousCharacter != '\n' && sprites.Count > 0)
 					sprites[sprites.Count - 1]._break++;
 				
-				previousTicker = ticker;
+				previousCharacter = character;
 			}
-			else if (ticker == '\n')
+			else if (character == '\n')
 			{
 				if (sprites.Count > 0)
 					sprites[sprites.Count - 1]._break++;
 				
-				previousTicker = ticker;
+				previousCharacter = character;
 			}
             else
             {
-				previousTicker = ticker;
+				previousCharacter = character;
 
-                GUIFontChar thisChar = GetCharFromId((short) ticker);
+                GUIFontChar thisChar = GetCharFromId((short) character);
 
                 if (thisChar == null)
                 {
                     Debug.LogWarning("QRT - GUIFont::CreateSpriteList - the char supplied from the text sting cant be found in our font data. Char: " 
-                        + ticker);
+                        + character);
                     continue;
                 }
 

@@ -500,9 +500,9 @@ public class GUIFont : DeepThought.Neuron
 			
 			if (alignment == GUIObjectTextData.Alignment.CENTRE)
 			{
-				float halfFirstLineWidthHall = totalLineWidth * 0.5f;
+				float halfLineWidth = totalLineWidth * 0.5f;
 				float halfSpace = availableSpace.width * 0.5f;
-				xOffset = xOffset + (halfSpace - halfFirstLineWidthHall);
+				xOffset = xOffset + (halfSpace - halfLineWidth);
 			}
 			else if (alignment == GUIObjectTextData.Alignment.RIGHT)
 			{

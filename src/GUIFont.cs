@@ -656,12 +656,12 @@ public class GUIFont : DeepThought.Neuron
 				{
 					string textureName = (string) LookUpValueFromNode(XML_NODE.FILE, typeof(string), foundNode);
 
-					int lastEntryPoint = textureName.Contains(".") ? textureName.LastIndexOf(".") : textureName.Length;
+					int baseNameLength = textureName.Contains(".") ? textureName.LastIndexOf(".") : textureName.Length;
 					Texture pageTexture = null;
 
 					foreach (Texture2D texture in _fontSet.textures)
 					{
-						if (texture.name == textureName.Remove(lastEntryPoint))
+						if (texture.name == textureName.Remove(baseNameLength))
 						{
 							pageTexture = texture;
 							break;
@@ -671,7 +671,7 @@ public class GUIFont : DeepThought.Neuron
 					if (pageTexture == null)
 					{
 						Debug.LogError("QRT - GUIFont::GetPageFromId - a font texture was not created successfully, " +
-							"is the image " + textureName.Remove(lastEntryPoint) + " in a resources folder? ");
+							"is the image " + textureName.Remove(baseNameLength) + " in a resources folder? ");
 					}
 
 					_pCashedData._pageDictionary[pageId] = pageTexture;

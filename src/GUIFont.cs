@@ -697,9 +697,9 @@ public class GUIFont : DeepThought.Neuron
 		// send a tick message up the tree if we have an attached uplink facade
 		if (_pRootFontNeuron != null)
 		{
-			DtUplink.UplinkFacade nsu = (DtUplink.UplinkFacade) _pRootFontNeuron.tryGetChild(NodeName(XML_NODE.UPLINK_FACADE));
-			if (nsu != null)
-				nsu.message("<Neuron name=\"tick\" />");
+			DtUplink.UplinkFacade uplink = (DtUplink.UplinkFacade) _pRootFontNeuron.tryGetChild(NodeName(XML_NODE.UPLINK_FACADE));
+			if (uplink != null)
+				uplink.message("<Neuron name=\"tick\" />");
 		}
 	}
 

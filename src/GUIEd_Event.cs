@@ -31,8 +31,7 @@ public class GUIEd_Event
 		}
 
 		str.Append("</sequence>");
-		string x = str.ToString ();
-		return x;
+		return str.ToString ();
 	}
 }
 

@@ -353,8 +353,8 @@ public class GUIScrollArea : Neuron, IGUIClippingArea
 		// receive a position message
 		if ( _refreshPosition && changePath.Contains("position"))
 		{
-			_scrollOffset.x = (float) _positionNeuron.getNumber("x");
-			_scrollOffset.y = (float) _positionNeuron.getNumber("y");
+			_scrollOffset.x = _positionNeuron.getNumber("x");
+			_scrollOffset.y = _positionNeuron.getNumber("y");
 			
 			bool shifted = ClampPosition();
 			ApplyScrollOffset();

@@ -310,7 +310,7 @@ public class GUIFont : DeepThought.Neuron
                 // do kerning pairs
                 if (lastChar != null && lastChar._kerningDictionary.ContainsKey(thisChar._charId))
                 {
-                    width += (float)lastChar._kerningDictionary[thisChar._charId] * scale;
+                    width += lastChar._kerningDictionary[thisChar._charId] * scale;
                 }
 
                 // initialise quad co-ordinates (for small rectangle representing character in line of text
@@ -471,9 +471,9 @@ public class GUIFont : DeepThought.Neuron
 
 
         // setup for anchor
-		float yPosDiff = availableSpace.y - sprites[0]._worldCoOrds.y + ((float)sprites[0]._yOffset * scale);
+		float yPosDiff = availableSpace.y - sprites[0]._worldCoOrds.y + (sprites[0]._yOffset * scale);
 		
-		float yTotalPosTop = sprites[sCount - 1]._worldCoOrds.y + ((float) sprites[sCount - 1]._yOffset * scale) - lineHeight - (availableSpace.y - availableSpace.height);
+		float yTotalPosTop = sprites[sCount - 1]._worldCoOrds.y + (sprites[sCount - 1]._yOffset * scale) - lineHeight - (availableSpace.y - availableSpace.height);
 		float yTotalPosMid = (yTotalPosTop + yPosDiff) * 0.5f - yTotalPosTop;
 		
 		// cap y position to availableSpace as file anchor can be set to (-1.0f, 0.0f)

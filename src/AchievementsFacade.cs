@@ -246,7 +246,7 @@ public class AchievementsFacade : Neuron
     private void LoadXMLFromResources()
     {
         _inst = this;
-        TextAsset textAsset = (TextAsset)Resources.Load("Achievements", typeof(TextAsset)) as TextAsset;
+        TextAsset textAsset = Resources.Load("Achievements", typeof(TextAsset)) as TextAsset;
 
         if (textAsset == null)
         {

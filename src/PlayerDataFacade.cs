@@ -348,7 +348,7 @@ public class PlayerDataFacade : Neuron {
 	public float xpPercent {
 		// Fraction of the current level's cost already earned: 120 total xp with a first-level
 		// cost of 100 gives 20/100 = 0.2.
-		get { return (float)xp / (float)currentLevelXpDelta; }
+		get { return (float)xp / currentLevelXpDelta; }
 	}
 
     public int levelPointsToSpend {

@@ -271,9 +271,7 @@ public class AchievementRequirement
         if (AchievementsFacade.UsesTimestamps)
         {
             Neuron n = _requirementNeuron.getChild("completedTimestamp", true);
-            DateTime n2 = new DateTime();
-            n2 = DateTime.Now;
-            n.Text = n2.ToBinary().ToString();
+            n.Text = DateTime.Now.ToBinary().ToString();
         }
     }
     

@@ -82,35 +82,35 @@ public class HUD : MonoBehaviour
 		elementIcons.Clear();
 		elementTargetScales.Clear();
 		avatars.Clear();
-		foreach (EElement bee in elements)
+		foreach (EElement element in elements)
 		{
-			elementTargetScales.Add(bee, 1f);
-			elementIcons.Add(bee, GUIObject.Find("TopBar/elementHolster/" + bee.ToString() + "_ON", "Game"));
-			avatars.Add(bee, GUIObject.Find("TopBar/characterPanel/currentCharacter/" + bee.ToString(), "Game"));
+			elementTargetScales.Add(element, 1f);
+			elementIcons.Add(element, GUIObject.Find("TopBar/elementHolster/" + element.ToString() + "_ON", "Game"));
+			avatars.Add(element, GUIObject.Find("TopBar/characterPanel/currentCharacter/" + element.ToString(), "Game"));
 
 			// turn off all icons, turn one on when we get the power
-			GUIObject.Find("TopBar/elementHolster/" + bee.ToString() + "_ON", "Game").visible = false;
+			GUIObject.Find("TopBar/elementHolster/" + element.ToString() + "_ON", "Game").visible = false;
 			
 			// enable the relevant off power icons for this level type (classic or not)
-			GUIObject offIcon = GUIObject.Find("TopBar/elementHolster/" + bee.ToString() + "_OFF", "Game");
+			GUIObject offIcon = GUIObject.Find("TopBar/elementHolster/" + element.ToString() + "_OFF", "Game");
 			bool visibFlag = LevelLoader.Instance._level == ELevel.NEW;
-			GUIObject.Find("TopBar/characterPanel/currentCharacter/" + bee.ToString(), "Game").visible = visibFlag;
+			GUIObject.Find("TopBar/characterPanel/currentCharacter/" + element.ToString(), "Game").visible = visibFlag;
 			offIcon.visible = visibFlag;
 		}
 		
-		foreach (EElement bee2 in elementsClassic)
+		foreach (EElement element in elementsClassic)
 		{
-			elementTargetScales.Add(bee2, 1f);
-			elementIcons.Add(bee2, GUIObject.Find("TopBar/elementHolster/" + bee2.ToString() + "_ON", "Game"));
-			avatars.Add(bee2, GUIObject.Find("TopBar/characterPanel/currentCharacter/" + bee2.ToString(), "Game"));
+			elementTargetScales.Add(element, 1f);
+			elementIcons.Add(element, GUIObject.Find("TopBar/elementHolster/" + element.ToString() + "_ON", "Game"));
+			avatars.Add(element, GUIObject.Find("TopBar/characterPanel/currentCharacter/" + element.ToString(), "Game"));
 
 			// turn off all icons, turn one on when we get the power
-			GUIObject.Find("TopBar/elementHolster/" + bee2.ToString() + "_ON", "Game").visible = false;
+			GUIObject.Find("TopBar/elementHolster/" + element.ToString() + "_ON", "Game").visible = false;
 			
 			// enable the relevant off power icons for this level type (classic or not)
-			GUIObject offIcon = GUIObject.Find("TopBar/elementHolster/" + bee2.ToString() + "_OFF", "Game");
+			GUIObject offIcon = GUIObject.Find("TopBar/elementHolster/" + element.ToString() + "_OFF", "Game");
 			bool visibFlag = LevelLoader.Instance._level == ELevel.CLASSIC;
-			GUIObject.Find("TopBar/characterPanel/currentCharacter/" + bee2.ToString(), "Game").visible = visibFlag;
+			GUIObject.Find("TopBar/characterPanel/currentCharacter/" + element.ToString(), "Game").visible = visibFlag;
 			offIcon.visible = visibFlag;
 		}
 		

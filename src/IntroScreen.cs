@@ -12,9 +12,9 @@ public class IntroScreen : MonoBehaviour
         Facades<GUILayoutFacade>.Instance.visible = true;
 		
 		// preload all characters
-        foreach (EElement bee in Enum.GetValues(typeof(EElement)))
+        foreach (EElement element in Enum.GetValues(typeof(EElement)))
 		{
-			ResourceLoader.GetPrefabRef(Character.GetCharacterResourcePath(bee));
+			ResourceLoader.GetPrefabRef(Character.GetCharacterResourcePath(element));
 		}
 
 		Facades<AudioFacade>.Instance.StartMusic("mu_ninja_turtle_theme_short");

@@ -80,11 +80,11 @@ public class KeyboardShortcuts : Neuron
 			return;
 		}
 		
-		foreach(Neuron keys in _keys)
+		foreach(Neuron key in _keys)
 		{
-			if (Input.GetButtonUp(keys.getText("key")))
+			if (Input.GetButtonUp(key.getText("key")))
 			{
-				TimelineNeuron n = keys.getChild("onKey") as TimelineNeuron;
+				TimelineNeuron n = key.getChild("onKey") as TimelineNeuron;
 				
 				n.reset();
 				n.start();

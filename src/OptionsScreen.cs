@@ -48,7 +48,7 @@ public class OptionsScreen : MonoBehaviour
     private void PrivacyLinkClicked(GUIEd_Object clicked) {
         // example clicked._object.name: "link_1". 
 
-        string index = ((Object)clicked).name.Substring(4);
+        string index = clicked.name.Substring(4);
         int Index = int.Parse(index);
 
         string[] keys = new string[] { "CookiePolicyURL", "TermsAndConditionsURL", "PrivacyPolicyURL" };

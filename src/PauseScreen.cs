@@ -72,7 +72,7 @@ public class PauseScreen : OptionsScreen
     private void PrivacyLinkClicked(GUIEd_Object clicked) {
         // example clicked._object.name: "link_1". 
         
-        string index = ((Object)clicked).name.Substring(4);
+        string index = clicked.name.Substring(4);
         int Index = int.Parse(index);
 
         string[] keys = new string[] { "CookiePolicyURL", "TermsAndConditionsURL", "PrivacyPolicyURL" };

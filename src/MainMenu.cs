@@ -55,7 +55,7 @@ public class MainMenu : MonoBehaviour {
 	private float				timeActivated;
 	private float				easeTime				= EASE_TIME_FAST;
 
-	private int					_selectedLevelSave		= 1;
+	private int					_selectedLevelSave		= FIRST_LEVEL;
 
 	private int		_selectedLevel						= FIRST_LEVEL;
 

@@ -49,7 +49,7 @@ public class AchievementUI : Neuron
 
         achiUI.getChild("AchievementProgress").getChild("textid").Text = achiProgress + "%";
         if (achi.HasTag("showSubRequirements"))
-            refeshSubRequirement(achiUI, achi);
+            refreshSubRequirement(achiUI, achi);
     }
 
     private void OnAchievementUpdate(Neuron messageItem)
@@ -64,10 +64,10 @@ public class AchievementUI : Neuron
 
         achiUI.getChild("AchievementProgress").getChild("textid").Text = achiProgress + "%";
         if (achi.HasTag("showSubRequirements"))
-            refeshSubRequirement(achiUI, achi);
+            refreshSubRequirement(achiUI, achi);
     }
 
-    private void refeshSubRequirement(Neuron guiObj, Achievement achi)
+    private void refreshSubRequirement(Neuron guiObj, Achievement achi)
     {
         foreach(AchievementRequirement x in achi.Requirements)
         {
@@ -114,7 +114,7 @@ public class AchievementUI : Neuron
                      "<anchor name=\"anchor\" left=\"true\" top=\"true\" right=\"false\" bottom=\"false\" anchorModeH=\"center\" anchorModeV=\"center\"/>" +
                      "<rect name=\"bounds\" xoffset=\"0\" yoffset=\"10\" width=\"502\" height=\"32\"/>";
 
-                float witdth = 0f;
+                float width = 0f;
                 
                 foreach (AchievementRequirement x in achievements[i].Requirements)
                 {
@@ -126,9 +126,9 @@ public class AchievementUI : Neuron
                         
                         subAchis += "<uiobj name=\"" + subAchiKey + "\" zdepth=\"5.0\" textid=\"" + subAchiKey  + "[ ]\" textfont=\"bebasNeue_24\" textalign=\"left\" textanchor=\"top\" textscale=\"1\">" +
                         "<anchor name=\"anchor\" left=\"true\" top=\"true\" right=\"false\" bottom=\"false\" anchorModeH=\"center\" anchorModeV=\"center\"/>" +
-                        "<rect name=\"bounds\" xoffset=\"" + (10f + witdth) +"\" yoffset=\"30\" width=\"502\" height=\"32\"/>" +
+                        "<rect name=\"bounds\" xoffset=\"" + (10f + width) +"\" yoffset=\"30\" width=\"502\" height=\"32\"/>" +
                         "</uiobj>";
-                        witdth += 200;
+                        width += 200;
                     }
                 }
                 subAchis +="</uiobj>";

@@ -412,7 +412,7 @@ public class Character : MonoBehaviour {
 		
 		lastAttackTime = Time.time;
 		wasAttackPressed = true;
-		animator.setAnim("attack_0" + (int)UnityEngine.Random.Range(1, 4), .1f, true);
+		animator.setAnim("attack_0" + UnityEngine.Random.Range(1, 4), .1f, true);
 		animator.queueAnim(Animator.MAIN_ANIM, .1f);
 		if (Facades<AudioFacade>.Instance != null) {
 			Facades<AudioFacade>.Instance.PlaySound(attackSounds[UnityEngine.Random.Range(0, attackSounds.Length)], transform);
@@ -535,7 +535,7 @@ public class Character : MonoBehaviour {
 		if (deathType == DeathType.HIT) {
 			if (Facades<AudioFacade>.Instance != null) {
 				Facades<AudioFacade>.Instance.PlaySound(deathSounds[UnityEngine.Random.Range(0, deathSounds.Length)], transform);
-				Facades<AudioFacade>.Instance.PlaySound("LEGO_FallApart" + (int)UnityEngine.Random.Range(1, 6), transform);
+				Facades<AudioFacade>.Instance.PlaySound("LEGO_FallApart" + UnityEngine.Random.Range(1, 6), transform);
 			}
 			Cloner.clone(gameObject, velocity);
 			if (timeScaleAndDurationOnDeath != Vector2.zero) {

@@ -16,7 +16,7 @@ public class ElementPickup : MonoBehaviour {
 		wobbleOffset = new Vector3(Random.value * Mathf.PI, Random.value * Mathf.PI, Random.value * Mathf.PI);
 		updatePos();
 		
-		Transform trans = (ResourceLoader.Instantiate("Effects/Transform Smoke") as GameObject).transform;
+		Transform trans = ResourceLoader.Instantiate("Effects/Transform Smoke").transform;
 		trans.position = transform.position;
 		trans.renderer.material.SetColor("_TintColor", tintColour);
 	}

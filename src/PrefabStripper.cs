@@ -29,7 +29,7 @@ public class PrefabStripper : MonoBehaviour
         // This prefab Stripper will destroy all MonoBehaviours (other than itself)
         // attached to this prefab and all its child prefabs.
         MonoBehaviour[] scripts = this.GetComponentsInChildren<MonoBehaviour>();
-        for (int i = (int)scripts.Length - 1; i >= 0; i--)
+        for (int i = scripts.Length - 1; i >= 0; i--)
         {
             if (scripts[i] == null)
                 continue;
@@ -46,7 +46,7 @@ public class PrefabStripper : MonoBehaviour
 
         // Set extents on renderes (since in the case of Skinned Meshes, the local bounding isn't automatically calculated)
         SkinnedMeshRenderer[] smr = this.GetComponentsInChildren<SkinnedMeshRenderer>();
-        for (int i = (int)smr.Length - 1; i >= 0; i--)
+        for (int i = smr.Length - 1; i >= 0; i--)
         {
             if (smr[i] == null)
                 continue;
@@ -59,7 +59,7 @@ public class PrefabStripper : MonoBehaviour
 
         // Destroy all colliders on the prefabs
         Collider[] colliders = this.GetComponentsInChildren<Collider>();
-        for (int i = (int)colliders.Length - 1; i >= 0; i--)
+        for (int i = colliders.Length - 1; i >= 0; i--)
         {
             if (colliders[i] == null)
                 continue;
@@ -73,7 +73,7 @@ public class PrefabStripper : MonoBehaviour
         Transform[] trans = this.GetComponentsInChildren<Transform>();
         List<GameObject> go = new List<GameObject>();
 
-        for (int i = (int)trans.Length - 1; i >= 0; i--)
+        for (int i = trans.Length - 1; i >= 0; i--)
         {
             if (trans[i] == null)
                 continue;

@@ -201,9 +201,7 @@ public class Projectile : MonoBehaviour {
                 
                 // Random.Range with ints excludes the maximum, so values run 0–3: case 0 or 1
                 // (half the time), case 2 and case 3 a quarter each.
-                int rand = Random.Range(0,4);
-                
-                switch(rand) {
+                switch(Random.Range(0,4)) {
                     case 0:
                     case 1:
                         knockback = new Vector3(0, 8, -20);
@@ -218,8 +216,7 @@ public class Projectile : MonoBehaviour {
                 
             }
             else {
-                Vector3 pos = character.transform.position - transform.position;
-                knockback = pos.normalized * 20;
+                knockback = (character.transform.position - transform.position).normalized * 20;
             }
             break;
             case EKnockbackEffect.ZERO_GRAVITY:

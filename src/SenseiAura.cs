@@ -16,7 +16,7 @@ public class SenseiAura : MonoBehaviour
 	private Material flash;
 	private float white;
 	
-	private Vector3 v2 = new Vector3();
+	private Vector3 scaleVelocity = new Vector3();
 	
 	private Vector2 uvTranslate = new Vector2(2f, 1f);
 	private const float radiusIncreaseEase = 0.15f;
@@ -48,9 +48,9 @@ public class SenseiAura : MonoBehaviour
 		renderer.material.mainTextureOffset = uvTranslate * Time.time * uvSpeed;
 		
 		transform.localScale = 
-			Vector3.right * Mathf.SmoothDamp(transform.localScale.x, desiredRadius * 2, ref v2.x, radiusIncreaseEase, 999, Time.fixedDeltaTime) + 
-			Vector3.up * Mathf.SmoothDamp(transform.localScale.y, desiredRadius * 2, ref v2.y, radiusIncreaseEase, 999, Time.fixedDeltaTime) + 
-			Vector3.forward * Mathf.SmoothDamp(transform.localScale.z, desiredRadius * 2, ref v2.z, radiusIncreaseEase, 999, Time.fixedDeltaTime);
+			Vector3.right * Mathf.SmoothDamp(transform.localScale.x, desiredRadius * 2, ref scaleVelocity.x, radiusIncreaseEase, 999, Time.fixedDeltaTime) + 
+			Vector3.up * Mathf.SmoothDamp(transform.localScale.y, desiredRadius * 2, ref scaleVelocity.y, radiusIncreaseEase, 999, Time.fixedDeltaTime) + 
+			Vector3.forward * Mathf.SmoothDamp(transform.localScale.z, desiredRadius * 2, ref scaleVelocity.z, radiusIncreaseEase, 999, Time.fixedDeltaTime);
 		
 		if(white > 0)
 		{

@@ -45,11 +45,11 @@ public class ElementSpawner : Spawner
 
         do
         {
-            var myType = (LevelLoader.Instance._level == ELevel.CLASSIC) ? possibleElements_Classic : possibleElements;
+            var elements = (LevelLoader.Instance._level == ELevel.CLASSIC) ? possibleElements_Classic : possibleElements;
 
             // The pick is repeated while it matches the player's type; with four different
             // choices, at least three always pass.
-            element = myType[ UnityEngine.Random.Range( 0, myType.Length ) ];
+            element = elements[ UnityEngine.Random.Range( 0, elements.Length ) ];
         }
 		while(LevelController.Instance.player && element == LevelController.Instance.player.type);
 			

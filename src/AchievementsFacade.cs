@@ -262,10 +262,10 @@ public class AchievementsFacade : Neuron
 
         if (_settingsRoot != null)
         {
-            Neuron _timestampleNeuron = _settingsRoot.tryGetChild("doUseTimeStamps");
-            if (_timestampleNeuron != null)
+            Neuron timestampsNeuron = _settingsRoot.tryGetChild("doUseTimeStamps");
+            if (timestampsNeuron != null)
             {                
-                _usesTimestamps = _timestampleNeuron.Boolean;
+                _usesTimestamps = timestampsNeuron.Boolean;
             }
         }
 

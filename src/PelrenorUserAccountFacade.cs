@@ -7,7 +7,7 @@ public class PelrenorUserAccountFacade : Neuron
 	
 	private bool				_signedIn; 
 	private bool				_checkedSignInOnceAlready; 
-	private ReturnFunction		_screenCallbackSucess; 
+	private ReturnFunction		_screenCallbackSuccess; 
 	private ReturnFunction		_screenCallbackFail;
 	private Neuron				_server_data;
 	
@@ -70,14 +70,14 @@ public class PelrenorUserAccountFacade : Neuron
 	
 	public void CheckSignIn(ReturnFunction screenCallbackSuccess, ReturnFunction screenCallbackFail)
 	{
-		_screenCallbackSucess = screenCallbackSuccess;
+		_screenCallbackSuccess = screenCallbackSuccess;
 		_screenCallbackFail = screenCallbackFail;
 		Facades<UserAccountFacade>.Instance.CheckSignIn();
 	}
 	
 	public void SignIn(ReturnFunction screenCallbackSuccess, ReturnFunction screenCallbackFail)
 	{
-		_screenCallbackSucess = screenCallbackSuccess;
+		_screenCallbackSuccess = screenCallbackSuccess;
 		_screenCallbackFail = screenCallbackFail;
 		Facades<UserAccountFacade>.Instance.SignIn();
 	}
@@ -124,10 +124,10 @@ public class PelrenorUserAccountFacade : Neuron
 	{
 		_server_data = server_data;
 		Facades<SaveDataFacade>.Instance.LoadFromServerData(server_data);
-		if (_screenCallbackSucess != null)
+		if (_screenCallbackSuccess != null)
 		{
-			_screenCallbackSucess();
-			_screenCallbackSucess = null;
+			_screenCallbackSuccess();
+			_screenCallbackSuccess = null;
 		}
 	}
 	

@@ -10,25 +10,25 @@ public class PlayerStatistics
 {
    	public string playerName;
    	public List<Statistic> playerStatistics;
-   	public Neuron playerStatsRootNuron;
+   	public Neuron playerStatsRootNeuron;
 
-	public PlayerStatistics(Neuron playerStatsRootNuron, List<Neuron> allStatisticsDefinitions)
+	public PlayerStatistics(Neuron playerStatsRootNeuron, List<Neuron> allStatisticsDefinitions)
     {
-    	this.playerStatsRootNuron = playerStatsRootNuron;
-    	playerName = playerStatsRootNuron.getName();
+    	this.playerStatsRootNeuron = playerStatsRootNeuron;
+    	playerName = playerStatsRootNeuron.getName();
         playerStatistics = new List<Statistic>();
 		foreach(Neuron statDefinition in allStatisticsDefinitions)
 		{
-			Neuron categoriesNuron = statDefinition.getChild("categories");
+			Neuron categoriesNeuron = statDefinition.getChild("categories");
             List<Neuron> categories = new List<Neuron>();
-            categoriesNuron.getChildren(categories);
+            categoriesNeuron.getChildren(categories);
             foreach(Neuron category in categories)
             {
 				Statistic statistic = new Statistic(statDefinition, playerName, category.getName());
-				Neuron playerCategoryNuron = Extensions.VerifyProperty(playerStatsRootNuron, category.getName());
+				Neuron playerCategoryNeuron = Extensions.VerifyProperty(playerStatsRootNeuron, category.getName());
 				// For definition "score" in category "easy", the value node sits at player root,
 				// then "easy", then "score".
-				statistic.valueNueron = Extensions.VerifyProperty(playerCategoryNuron, statDefinition.getName());
+				statistic.valueNeuron = Extensions.VerifyProperty(playerCategoryNeuron, statDefinition.getName());
 				
 				playerStatistics.Add(statistic);
             }

@@ -1,14 +1,14 @@
 using DeepThought;
 
 /// <summary>
-/// One statistic of one player in one category; valueNueron is the node that holds its value.
+/// One statistic of one player in one category; valueNeuron is the node that holds its value.
 /// </summary>
 public class Statistic
 {
 	public Neuron definition;
 	public string playerName;
 	public string category;
-	public Neuron valueNueron;
+	public Neuron valueNeuron;
 
 	public Statistic(Neuron definition, string playerName, string category)
 	{

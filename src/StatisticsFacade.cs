@@ -21,7 +21,7 @@ public class StatisticsFacade : Neuron
 		}
 		foreach (Statistic statistic in new PlayerStatistics(getChild("currentPlayer", true), definitions).playerStatistics)
 		{
-			statistic.valueNueron.Number = 0;
+			statistic.valueNeuron.Number = 0;
 		}
 	}
 

@@ -29,7 +29,7 @@ public class LoadingBarGUITexture : MonoBehaviour
 	
 	
 	//defaults
-	Rect spashRect = new Rect(-512, -384, 1024, 768);
+	Rect splashRect = new Rect(-512, -384, 1024, 768);
 	Rect barRect = new Rect(-120.8f , -300f, 254.92f, 26f); 
 	Rect barCoverRect = new Rect(-120.8f , -300f, 254.92f, 26f);
 
@@ -101,7 +101,7 @@ public class LoadingBarGUITexture : MonoBehaviour
 		// is drawn 75 pixels tall, centred on the screen.
 		float height = width * ((float)splashTexture.height / (float)splashTexture.width);
 		
-		spashRect = new Rect((Screen.width - width)/2, (Screen.height - height)/2, width, height);
+		splashRect = new Rect((Screen.width - width)/2, (Screen.height - height)/2, width, height);
 	}
 	
 	public void SetWidthPercentage (float p)
@@ -133,7 +133,7 @@ public class LoadingBarGUITexture : MonoBehaviour
 		setUpSplashRect();
 		
 		
-		GUI.DrawTexture(spashRect, splashTexture);
+		GUI.DrawTexture(splashRect, splashTexture);
 		GUI.DrawTexture(barRect , barTexture);
 		GUI.DrawTexture(barCoverRect, barCoverTexture);
 	}

@@ -444,7 +444,7 @@ namespace Tests.Screens
 		public void LoadingSplashIsLaidOutWithAFiniteSize()
 		{
 			object bar = Object.FindObjectOfType(typeof(LoadingBarGUITexture));
-			Assert.Equal(100f, ((Rect)typeof(LoadingBarGUITexture).GetField("spashRect", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(bar)).height);
+			Assert.Equal(100f, ((Rect)typeof(LoadingBarGUITexture).GetField("splashRect", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(bar)).height);
 		}
 
 		[Fact]

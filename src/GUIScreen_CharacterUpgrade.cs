@@ -547,18 +547,18 @@ public class UpgradeBar {
 				((GUIObject)bar._object.getNeuron("RankBar")).active = false;
 			}
 			// Fill in pips for power level.
-			int icon = 0;
-			foreach (GUIObject i in _icons) {
+			int index = 0;
+			foreach (GUIObject icon in _icons) {
 				// Earned icons are shown full and the rest dim; splashes are the other way round,
 				// half alpha once earned.
-				i.alpha = _upgradeLevel > icon ? 1.0f : 0.25f;
-				icon++;
+				icon.alpha = _upgradeLevel > index ? 1.0f : 0.25f;
+				index++;
 			}
-            icon = 0;
-            foreach (GUIObject i in _iconSplashes)
+            index = 0;
+            foreach (GUIObject splash in _iconSplashes)
             {
-                i.alpha = _upgradeLevel > icon ? 0.5f : 1.0f;
-                icon++;
+                splash.alpha = _upgradeLevel > index ? 0.5f : 1.0f;
+                index++;
             }
 		}
 	}
